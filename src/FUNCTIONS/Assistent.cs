@@ -140,7 +140,7 @@ namespace DorsaVio.Functions
                                                     if (!string.IsNullOrEmpty(assistentFileStreamLine.Split('=')[1].Trim()))
                                                     {
                                                         this.__playSound = Path.Combine(assistentFolder, assistentFileStreamLine.Split('=')[1].Trim());
-                                                        if (languageManager.__activeLanguage != LanguageManager.Language.Deutsch
+                                                        if (languageManager.__activeLanguage != RunTime.__languages.de
                                                         && IO._existFile(Path.Combine(assistentFolder, Path.GetFileNameWithoutExtension(assistentFileStreamLine.Split('=')[1].Trim()) + "_en" + Path.GetExtension(assistentFileStreamLine.Split('=')[1].Trim()))))
                                                         {
                                                             this.__playSound = Path.Combine(assistentFolder, Path.GetFileNameWithoutExtension(assistentFileStreamLine.Split('=')[1].Trim()) + "_en" + Path.GetExtension(assistentFileStreamLine.Split('=')[1].Trim()));

@@ -82,7 +82,7 @@ namespace DorsaVio.Functions
             return back;
         }
 
-        public bool _setLanguage(System.Windows.Window window, string windowName, DataGrid dataGrid)
+        public bool _setLanguage(System.Windows.Window window, string windowName, DataGrid dataGrid = null)
         {
             var back = false;
             string text = null;

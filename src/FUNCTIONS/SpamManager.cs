@@ -16,6 +16,20 @@ namespace DorsaVio.Functions
         public string __description { get; set; }
     }
 
+    /// <summary>
+    /// Eingangs-/Ausgangsregel des SpamRuleManager (als JSON gespeichert)
+    /// </summary>
+    public class Rule
+    {
+        public string __name { get; set; }
+        public string __action { get; set; }
+        public string __eMail { get; set; }
+        public string __subject { get; set; }
+        public SpamRuleManager.RuleActionType __ruleActionType { get; set; }
+        public bool __active { get; set; }
+        public List<string> __eMailAccountAddresses { get; set; }
+    }
+
 
 
     /// <summary>

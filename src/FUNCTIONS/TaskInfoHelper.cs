@@ -30,7 +30,7 @@ namespace DorsaVio.Functions
                     result = IO._createTextFile(infoMessageFilePath, Environment.NewLine + DateTimes._getFormatDateTime() + "|" + title + "|" + message + "|" + messageType.ToString() + "|" + Environment.NewLine, true, Encoding.UTF8);
                     if (addToTaskInformationFile)
                     {
-                        _appendTaskInformationFile(title, message, TaskInfoMessage.MessageType.Information);
+                        _appendTaskInformationFile(title, message, messageType);
                     }
                 }
             }

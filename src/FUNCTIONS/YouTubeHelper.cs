@@ -15,7 +15,7 @@ namespace DorsaVio.Functions
             try
             {
                 string fileName = "youtube_list";
-                if (RunTime._configManager.__language != ConfigManager.Language.Deutsch)
+                if (RunTime._configManager.__language != RunTime.__languages.de)
                 {
                     fileName = "youtube_list_en";
                 }
@@ -66,7 +66,7 @@ namespace DorsaVio.Functions
             {
                 RunTime.__youTubeIDs = new List<YouTubeID>();
                 string fileName = "youtube_list";
-                if (RunTime._configManager.__language != ConfigManager.Language.Deutsch)
+                if (RunTime._configManager.__language != RunTime.__languages.de)
                 {
                     fileName = "youtube_list_en";
                 }

@@ -12,7 +12,7 @@ namespace DorsaVio.Functions
 {
     public class RunTime
     {
-        public enum MessageBoxType { Information, Error, Warning, Question }
+        public enum MessageBoxType { Information, Error, Warning, Question, SystemError }
         public enum NewInformationType { OnlineNews, TaskInfoMessage }
         public enum EMailMaxMode { Min, Max }
         public enum EMailMaxType { ThreeColumns, TwoColumns, Classic }
@@ -94,7 +94,7 @@ namespace DorsaVio.Functions
             }
         }
 
-        public static string __applicationPath { get { return Format._replaceIsNullOrEmpty(_configManager.__kunomailInstallationPath, System.Windows.Forms.Application.StartupPath); } }
+        public static string __applicationPath { get { return Format._replaceIsNullOrEmpty(_configManager.__zenlatecInstallationPath, System.Windows.Forms.Application.StartupPath); } }
         public static string __applicationExecutablePath { get { return System.Windows.Forms.Application.ExecutablePath; } }
         public static string __applicationPathImages { get { return System.IO.Path.Combine(__applicationPath, "Images"); } }
         public static string __applicationLanguagePath { get { return System.IO.Path.Combine(__applicationPath, "Languages"); } }

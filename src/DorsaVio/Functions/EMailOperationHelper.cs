@@ -9,7 +9,6 @@ using Limilabs.Mail;
 using Limilabs.Mail.Headers;
 using Microsoft.Web.WebView2.Core;
 using FRAMEWORK.Global;
-using DorsaVio.XAML;
 using CYDANO.XAML;
 
 namespace DorsaVio.Functions
@@ -1085,7 +1084,7 @@ namespace DorsaVio.Functions
                 if (IO._existFile(sourceMailFilePath) && eMail != null)
                 {
                     FilesComposer filesComposer = new FilesComposer(3);
-                    List<string> splittedFilePaths = filesComposer._splitFileBySizeOfFiles(sourceMailFilePath, eMailSplittedFolder, 10, sizeType);
+                    List<string> splittedFilePaths = filesComposer._splitFileBySizeOfFiles(sourceMailFilePath, eMailSplittedFolder, size, sizeType);
                     if (splittedFilePaths != null && splittedFilePaths.Count > 0)
                     {
                         int count = 0;

@@ -1,14 +1,11 @@
 using FRAMEWORK;
-using FRAMEWORK.Helper;
-using FRAMEWORK.XAML;
-using CYDANO.Global;
+using FRAMEWORK.Xaml;
 using CYDANO.XAML;
 using Limilabs.Client;
 using Limilabs.Client.IMAP;
 using Limilabs.Mail;
 using Limilabs.Mail.Headers;
 using Limilabs.Mail.Headers.DispositionNotification;
-using MailManager.Global;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -1066,7 +1063,7 @@ namespace DorsaVio.Functions
                                         this.__eMailAccount.__imap.MarkMessageUnseenByUID(Convert.ToInt64(eMailID));
                                         if (unReadExplicit == true)
                                         {
-                                            result = EMailStateHelper._setEmailStateInfo(eMailFolder, eMailID, this.__eMailAccount.__eMailAddress, EMailState.Unread);
+                                            result = EMailStateHelper._setEmailStateInfo(eMailFolder, eMailID, this.__eMailAccount.__eMailAddress, EMailState.UnreadExplicit);
                                         }
                                         else
                                         {
@@ -1252,6 +1249,7 @@ namespace DorsaVio.Functions
                         {
                             if (this.__eMailAccount.__serverOutgoingSTARTTLS == true)
                             {
+                                smtp.Connect(this.__eMailAccount.__serverOutgoing, this.__eMailAccount.__serverOutgoingPort);
                                 smtp.StartTLS();
                             }
                             else if (this.__eMailAccount.__serverOutgoingSSLTLS == EMailAccount.SSLType.Disabled)

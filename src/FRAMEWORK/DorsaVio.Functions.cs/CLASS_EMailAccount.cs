@@ -146,6 +146,11 @@ namespace DorsaVio.Functions
             POP3
         }
 
+        public static class SSLType
+        {
+            public const SslProtocols Disabled = SslProtocols.None;
+        }
+
         public bool _isGoogleGMailAccount
         {
             get

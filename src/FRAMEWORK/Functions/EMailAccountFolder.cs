@@ -1,5 +1,5 @@
 using Limilabs.Client.IMAP;
-using MailManager;
+using static DorsaVio.Functions.MailManager;
 using System.Collections.Generic;
 using System.IO;
 

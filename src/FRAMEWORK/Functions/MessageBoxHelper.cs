@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using static DorsaVio.RunTime;
+using static DorsaVio.Functions.RunTime;
 
 namespace DorsaVio.Functions
 {
@@ -266,7 +266,7 @@ namespace DorsaVio.Functions
 
             youTubeIDs = new List<YoutTubeControlElement>();
 
-            if (RunTime._languageManager.__activeLanguage == LanguageManager.Language.DE)
+            if (RunTime._languageManager.__activeLanguage == RunTime.__languages.de)
             {
                 youTubeIDs.Add(new YoutTubeControlElement("P_eVb_-UMQE", "Funktionen im Überblick"));
                 youTubeIDs.Add(new YoutTubeControlElement("SB1G80dWijM", "Standard E-Mail Vorlagen"));

@@ -78,7 +78,7 @@ namespace CYDANO.XAML
 
                 ColorPicker.SelectedColorChanged += ColorPicker_SelectedColorChanged;
 
-                if (RunTime._languageManager.__activeLanguage != Classes.LanguageManager.Language.de_DE)
+                if (RunTime._languageManager.__activeLanguage != RunTime.__languages.de)
                 {
                     TextBlockTitle.Text = "ColorPicker";
                     ButtonCancel.Content = "Cancel";

@@ -724,7 +724,7 @@ namespace DorsaVio.Functions
         /// <param name="toFilePath">The to file path</param>
         /// <param name="overWrite">Whether to overwrite the existing file</param>
         /// <returns>Returns the operation result</returns>
-        public static bool _copyFile(string fromFilePath, string toFilePath, bool overWrite)
+        public static bool _copyFile(string fromFilePath, string toFilePath, bool overWrite = true)
         {
             bool result = false;
             try
@@ -761,7 +761,7 @@ namespace DorsaVio.Functions
         /// <param name="toPath">The to file path</param>
         /// <param name="overWrite">Whether to overwrite the existing file</param>
         /// <returns>Returns the operation result</returns>
-        public static bool _moveFile(string fromPath, string toPath, bool overWrite)
+        public static bool _moveFile(string fromPath, string toPath, bool overWrite = true)
         {
             bool result = false;
             try
@@ -795,7 +795,7 @@ namespace DorsaVio.Functions
         /// <param name="toPath">The to folder path</param>
         /// <param name="overWrite">Whether to overwrite the existing folder</param>
         /// <returns>Returns the operation result</returns>
-        public static bool _copyFolder(string fromPath, string toPath, bool overWrite)
+        public static bool _copyFolder(string fromPath, string toPath, bool overWrite = true)
         {
             bool result = false;
             try

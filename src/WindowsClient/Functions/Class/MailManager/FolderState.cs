@@ -138,7 +138,7 @@ namespace DorsaVio.Functions
 
                         if (__columnState != null && __columnState.Length != 0)
                         {
-                            fileText += "columnstate:" + Format._replaceIsNullOrEmpty(__columnState[0], "");
+                            fileText += "columnstate:" + string.Join("|", __columnState);
                         }
                         else
                         {

@@ -1,0 +1,6 @@
+namespace DorsaVio.Elements
+{
+    public class NewsInformation
+    {
+    }
+}

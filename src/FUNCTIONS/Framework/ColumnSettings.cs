@@ -1,0 +1,7 @@
+namespace DorsaVio.Functions
+{
+    // Tag-Typ: so markierte Controls behalten ihre Darstellung (SkinManager)
+    public class ColumnSettings
+    {
+    }
+}
