@@ -1,0 +1,51 @@
+using System.Drawing;
+using DorsaVio.Functions;
+using Xunit;
+
+namespace DorsaVio.Tests
+{
+    public class FrameworkJobTests
+    {
+        [Fact]
+        public void LinksInADisplayedEMailBecomeClickableButTagsStayAsTheyAre()
+        {
+            string html = "<p>Siehe https://example.org/a?b=1 und <a href=\"https://x.example/\">x</a></p>";
+
+            string linked = HtmlParserHelper._convertUrlsToLinks(html);
+
+            Assert.Contains("<a href=\"https://example.org/a?b=1\">https://example.org/a?b=1</a>", linked);
+            Assert.Contains("<a href=\"https://x.example/\">x</a>", linked);
+            Assert.DoesNotContain("href=\"<a", linked);
+        }
+
+        [Fact]
+        public void EMailAddressesBecomeMailToLinksOrMessagesToTheNewEMailWindow()
+        {
+            string html = "<td title=\"info@example.org\">Schreib an info@example.org</td>";
+
+            Assert.Equal("<td title=\"info@example.org\">Schreib an <a href=\"mailto:info@example.org\">info@example.org</a></td>",
+                HtmlParserHelper._convertEmailAddressesToMailToLinks(html));
+            Assert.Contains("postMessage('mailto|info@example.org')", HtmlParserHelper._convertEmailAddressesToMailToLinks(html, true));
+        }
+
+        [Fact]
+        public void AnInsertedPictureIsShrunkInItsProportionsAndSurvivesTheBase64RoundTrip()
+        {
+            using (Bitmap landscape = new Bitmap(400, 200))
+            using (Bitmap portrait = new Bitmap(200, 400))
+            using (Image shrunk = ImageFunctions._resizeImage(landscape, new Size(100, 100)))
+            using (Image shrunkPortrait = ImageFunctions._resizeImage(portrait, new Size(100, 50)))
+            {
+                Assert.Equal(new Size(100, 50), shrunk.Size);
+                Assert.Equal(new Size(50, 100), shrunkPortrait.Size);
+
+                string base64 = ImageFunctions._imageToBase64(ImageFunctions._resizeImage(landscape, new Size(200, 100), ImageFunctions.ConversionQualitity.medium));
+                Assert.StartsWith("data:image/png;base64,", base64);
+                using (Image image = ImageFunctions._imageFromBase64(base64.Substring("data:image/png;base64,".Length)))
+                {
+                    Assert.Equal(new Size(200, 100), image.Size);
+                }
+            }
+        }
+    }
+}
