@@ -33,7 +33,7 @@ namespace DorsaVio.Functions
                         }
                     }
                     newFileContent = newFileContent.Replace("\r\n\r\n", "\r\n");
-                    _ = IO._createTextFile(taskFilePath, newFileContent);
+                    result = IO._createTextFile(taskFilePath, newFileContent);
                 }
             }
             catch (Exception ex)
@@ -136,6 +136,7 @@ namespace DorsaVio.Functions
                         case Tasks.DeleteFromTrash:
                         case Tasks.MarkAsRead:
                         case Tasks.MarkAsUnread:
+                        case Tasks.MarkAsUnreadExplicit:
                         case Tasks.SendEMail:
                             if (values != null && values.Count >= 1)
                             {

@@ -192,12 +192,15 @@ namespace Limilabs.Client.IMAP
             folder.Delete();
         }
 
+        // wie IMAP CREATE: fehlende übergeordnete Ordner werden angelegt
         private (IMailFolder, string) Split(string fullName)
         {
             int index = fullName.LastIndexOf(Namespace.DirectorySeparator);
-            return index < 0
-                ? (Client.GetFolder(Namespace), fullName)
-                : (Client.GetFolder(fullName.Substring(0, index)), fullName.Substring(index + 1));
+            if (index < 0) return (Client.GetFolder(Namespace), fullName);
+            string parentName = fullName.Substring(0, index);
+            try { Client.GetFolder(parentName); }
+            catch (FolderNotFoundException) { CreateFolder(parentName); }
+            return (Client.GetFolder(parentName), fullName.Substring(index + 1));
         }
     }
 

@@ -316,7 +316,7 @@ namespace Limilabs.Mail
             if (Sender != null) message.Sender = (MailboxAddress)Sender.ToInternet();
             message.Subject = Subject ?? "";
             if (Date != null) message.Date = new DateTimeOffset(Date.Value);
-            if (MessageID != null) HeaderValues.SetId(message.Headers, HeaderId.MessageId, MessageID);
+            HeaderValues.SetId(message.Headers, HeaderId.MessageId, MessageID ?? MimeUtils.GenerateMessageId("mail." + System.Net.Dns.GetHostName()));
             if (InReplyTo != null) HeaderValues.SetId(message.Headers, HeaderId.InReplyTo, InReplyTo);
             HeaderValues.SetEnum(message.Headers, "Importance", Importance, true);
             HeaderValues.SetEnum(message.Headers, "Priority", Priority, true);

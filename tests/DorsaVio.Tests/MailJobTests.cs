@@ -40,7 +40,7 @@ namespace DorsaVio.Tests
         public void AGridRowIsReadFromTheEMailAndItsSummaryReadsBackTheSame()
         {
             string eMailFilePath = Path.Combine(__folder, "4711.eml");
-            File.WriteAllText(eMailFilePath, __eml);
+            File.WriteAllText(eMailFilePath, __eml.Replace("Subject: Angebot", "Subject: Angebot | 2026"));
 
             EMailGridObject row = new EMailGridObject();
             Assert.True(row._loadFromEML(eMailFilePath, false, true));
@@ -49,7 +49,7 @@ namespace DorsaVio.Tests
             Assert.Equal("anna@example.org", row.__sender);
             Assert.Equal("Anna Beispiel", row.__senderName);
             Assert.Equal("bernd@example.net", row.__receiver);
-            Assert.Equal("Angebot", row.__subject);
+            Assert.Equal("Angebot | 2026", row.__subject);
             Assert.Equal("Hallo Bernd", row.__text.Trim());
             Assert.Equal(1, row.__countAttachments);
             Assert.Equal(new DateTime(2026, 3, 3, 10, 0, 0, DateTimeKind.Utc).ToLocalTime(), row.__sendDate);
@@ -75,7 +75,9 @@ namespace DorsaVio.Tests
             row._loadFromEML(eMailFilePath, true, false);
 
             Assert.True(Validation._isGUID(row.__messageID));
-            Assert.True(File.Exists(Path.Combine(__folder, row.__messageID + ".eml")));
+            Assert.Equal(Path.Combine(__folder, row.__messageID + ".eml"), row.__eMailFilePath);
+            Assert.True(File.Exists(row.__eMailFilePath));
+            Assert.True(File.Exists(row.__eMailFilePath + ".ext"));
             Assert.False(File.Exists(eMailFilePath));
         }
 

@@ -769,6 +769,7 @@ namespace DorsaVio.Functions
                             }
                         }
                     });
+                    result = true;
                 }
             }
             catch (Exception ex)
@@ -817,7 +818,7 @@ namespace DorsaVio.Functions
                             eMailInBoxFolderPath = EMailFolderHelper._getEMailFolderTypeFilePath(Path.Combine(RunTime.__applicationEMailPath, eMailAddress), MailManager.EMailFolderType.InBox);
 
                             // verschiebe die E-Mail zurück in den Posteingang
-                            result = TaskHelper._createTask(TaskHelper.Tasks.DragDrop, eMailAddress, new List<string> { eMailInBoxFolderPath, eMailFilePath });
+                            result = TaskHelper._createTask(TaskHelper.Tasks.DragDrop, eMailAddress, new List<string> { eMailFilePath, eMailInBoxFolderPath });
                             if (result)
                             {
                                 // EMail wird schon in RestEMail Task als delete=restore markiert um die Anzeige ,in der zukunft, der EMail coloriert wird

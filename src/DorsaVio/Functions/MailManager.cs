@@ -341,7 +341,7 @@ namespace DorsaVio.Functions
                             }
                         }
 
-
+                        result = true;
                     }
                 }
             }
@@ -846,6 +846,10 @@ namespace DorsaVio.Functions
             {
                 if (this.__eMailAccount.__connectionType == EMailAccount.ConnectionType.IMAP)
                 {
+                    if (this.__eMailAccount.__imap == null)
+                    {
+                        this.__eMailAccount.__imap = new Imap();
+                    }
                     if (this.__eMailAccount.__imap.Socket.Connected == false)
                     {
                         this._connectEMailAccount(false);

@@ -191,6 +191,8 @@ namespace DorsaVio.Functions
                     strAccount += Crypt._enCryptJalsaVelMailData(__OAuthIdToken) + "|";
                     strAccount += __position.ToString() + "|";
                     strAccount += Format._convertBoolToYesNo(__pauseInBox, "1", "0") + "|";
+                    strAccount += Format._convertBoolToYesNo(__serverIncomingSTARTTLS, "1", "0") + "|";
+                    strAccount += Format._convertBoolToYesNo(__serverOutgoingSTARTTLS, "1", "0") + "|";
 
                     EMailAccountManager _eMailAccountManager = new EMailAccountManager();
                     return _eMailAccountManager._addEMailAccount(__eMailAddress, strAccount);

@@ -77,7 +77,9 @@ namespace DorsaVio.Functions
                             __OAuthTokenTimeout = new DateTime(Convert.ToInt64(values[17])),
                             __OAuthIdToken = Crypt._deCryptJalsaVelMAILData(values[18]),
                             __position = Format._convertToInt(values[19]),
-                            __pauseInBox = Format._convertToBool(values[20])
+                            __pauseInBox = Format._convertToBool(values[20]),
+                            __serverIncomingSTARTTLS = values.Length > 22 && Format._convertToBool(values[21]),
+                            __serverOutgoingSTARTTLS = values.Length > 22 && Format._convertToBool(values[22])
                         });
                     }
                 }

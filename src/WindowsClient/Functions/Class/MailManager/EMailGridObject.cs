@@ -87,9 +87,11 @@ namespace DorsaVio.Functions
 
                                 //move file
                                 IO._moveFile(eMailFilePath, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(eMailFilePath), m_mail.MessageID.Trim().ToLower() + ".eml"), true);
+                                eMailFilePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(eMailFilePath), m_mail.MessageID.Trim().ToLower() + ".eml");
+                                __eMailFilePath = eMailFilePath;
 
                                 //load mail from new file path
-                                m_mail = m_mailbuilder.CreateFromEmlFile(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(eMailFilePath), m_mail.MessageID.Trim().ToLower() + ".eml"));
+                                m_mail = m_mailbuilder.CreateFromEmlFile(eMailFilePath);
                             }
                         }
 
@@ -329,81 +331,81 @@ namespace DorsaVio.Functions
                                     {
                                         case "answerEMailFilePath":
                                             {
-                                                __answerEMailFilePath = s.Split('|')[1].Trim();
+                                                __answerEMailFilePath = s.Split(new[] { '|' }, 2)[1].Trim();
 
                                                 break;
                                             }
                                         case "messageID":
                                             {
-                                                __messageID = s.Split('|')[1].Trim();
+                                                __messageID = s.Split(new[] { '|' }, 2)[1].Trim();
 
                                                 break;
                                             }
                                         case "sender":
                                             {
-                                                __sender = s.Split('|')[1].Trim();
+                                                __sender = s.Split(new[] { '|' }, 2)[1].Trim();
 
                                                 break;
                                             }
                                         case "comment":
                                             {
-                                                __comment = s.Split('|')[1].Trim();
+                                                __comment = s.Split(new[] { '|' }, 2)[1].Trim();
 
                                                 break;
                                             }
                                         case "highlightcolor":
                                             {
-                                                __highlightColor = s.Split('|')[1].Trim();
+                                                __highlightColor = s.Split(new[] { '|' }, 2)[1].Trim();
 
                                                 break;
                                             }
                                         case "senderName":
                                             {
-                                                __senderName = Format._replaceIsNullOrEmpty(s.Split('|')[1].Trim(), __sender);
+                                                __senderName = Format._replaceIsNullOrEmpty(s.Split(new[] { '|' }, 2)[1].Trim(), __sender);
 
                                                 break;
                                             }
                                         case "receiver":
                                             {
-                                                __receiver = s.Split('|')[1].Trim();
+                                                __receiver = s.Split(new[] { '|' }, 2)[1].Trim();
 
                                                 break;
                                             }
                                         case "receiverName":
                                             {
-                                                __receiverName = Format._replaceIsNullOrEmpty(s.Split('|')[1].Trim(), __receiver);
+                                                __receiverName = Format._replaceIsNullOrEmpty(s.Split(new[] { '|' }, 2)[1].Trim(), __receiver);
 
                                                 break;
                                             }
                                         case "subject":
                                             {
-                                                __subject = s.Split('|')[1].Trim();
+                                                __subject = s.Split(new[] { '|' }, 2)[1].Trim();
 
                                                 break;
                                             }
                                         case "sendDate":
                                             {
-                                                if (Validation._isDateTime(s.Split('|')[1].Trim()))
+                                                if (Validation._isDateTime(s.Split(new[] { '|' }, 2)[1].Trim()))
                                                 {
-                                                    __sendDate = Functions.DateTimes._getFormatDateTime(s.Split('|')[1].Trim());
+                                                    __sendDate = Functions.DateTimes._getFormatDateTime(s.Split(new[] { '|' }, 2)[1].Trim());
                                                 }
 
                                                 break;
                                             }
                                         case "receiveDate":
                                             {
-                                                if (Validation._isDateTime(s.Split('|')[1].Trim()))
+                                                if (Validation._isDateTime(s.Split(new[] { '|' }, 2)[1].Trim()))
                                                 {
-                                                    __receiveDate = Functions.DateTimes._getFormatDateTime(s.Split('|')[1].Trim());
+                                                    __receiveDate = Functions.DateTimes._getFormatDateTime(s.Split(new[] { '|' }, 2)[1].Trim());
                                                 }
 
                                                 break;
                                             }
                                         case "eMailSize":
                                             {
-                                                if (Validation._isNumeric(s.Split('|')[1].Trim()))
+                                                if (Validation._isNumeric(s.Split(new[] { '|' }, 2)[1].Trim()))
                                                 {
-                                                    __eMailSize = System.Convert.ToInt32(s.Split('|')[1].Trim());
+                                                    __eMailSize = System.Convert.ToInt32(s.Split(new[] { '|' }, 2)[1].Trim());
                                                 }
                                                 else
                                                 {
@@ -414,9 +416,9 @@ namespace DorsaVio.Functions
                                             }
                                         case "attachments":
                                             {
-                                                if (Validation._isNumeric(s.Split('|')[1].Trim()))
+                                                if (Validation._isNumeric(s.Split(new[] { '|' }, 2)[1].Trim()))
                                                 {
-                                                    __countAttachments = System.Convert.ToInt32(s.Split('|')[1].Trim());
+                                                    __countAttachments = System.Convert.ToInt32(s.Split(new[] { '|' }, 2)[1].Trim());
                                                 }
                                                 else
                                                 {
