@@ -655,7 +655,7 @@ namespace DorsaVio.Functions
                         {
                             if (x.__eMailAccountAddresses.Any(y => y.Equals(eMailAccountAddress, System.StringComparison.InvariantCultureIgnoreCase) == true))
                             {
-                                return x.__ruleActionType == ruleActionType;
+                                return x.__ruleActionType == ruleActionType && x.__active == true;
                             }
                         }
                         return false;

@@ -392,7 +392,7 @@ namespace DorsaVio.Functions
                     dataStream += "City=" + Format._replaceIsNull(visitCard.__city, "") + Environment.NewLine;
                     dataStream += "Country=" + Format._replaceIsNull(visitCard.__country, "") + Environment.NewLine;
 
-                    dataStream += "Note=" + Format._replaceIsNull(visitCard.__note, "") + Environment.NewLine;
+                    dataStream += "Note=" + Format._replaceIsNull(visitCard.__note, "").Replace(Environment.NewLine, "#br#") + Environment.NewLine;
 
                     dataStream += "Alias=" + Format._replaceIsNull(visitCard.__alias, "") + Environment.NewLine;
                     dataStream += "Connect=" + Format._convertBoolToYesNo(visitCard.__enableConnect, "true", "false") + Environment.NewLine;
@@ -423,7 +423,7 @@ namespace DorsaVio.Functions
                        )
                     {
                         string newFileName = Guid.NewGuid().ToString().Replace("-", "") + Path.GetExtension(visitCard.__imageName);
-                        IO._copyFile(visitCard.__imageName, Path.Combine(photoFolder, newFileName), true);
+                        IO._copyFile(visitCard.__imageFilePath, Path.Combine(photoFolder, newFileName), true);
                         if (File.Exists(Path.Combine(photoFolder, newFileName)))
                         {
                             dataStream += "Image=" + newFileName + Environment.NewLine;

@@ -203,7 +203,7 @@ namespace DorsaVio.Functions
             bool returnValue = false;
             try
             {
-                var oldRegisterData = IO._getFileStream(Path.Combine(RunTime.__applicationConfigPath, "zenlatec.lic"), null);
+                var oldRegisterData = Crypt._deCryptZenlaTecData(IO._getFileStream(Path.Combine(RunTime.__applicationConfigPath, "zenlatec.lic"), null));
                 if (!string.IsNullOrEmpty(oldRegisterData))
                 {
                     if (!string.IsNullOrEmpty(registrationData) && registrationData.IndexOf(Environment.NewLine) > 0)
