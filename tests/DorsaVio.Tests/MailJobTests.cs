@@ -11,7 +11,8 @@ namespace DorsaVio.Tests
 {
     public class MailJobTests : IDisposable
     {
-        private readonly string __folder = Path.Combine(Path.GetTempPath(), "DorsaVioTests", Guid.NewGuid().ToString());
+        // klein geschrieben: _copyMoveEMailToLocalFolder schreibt die Pfade klein
+        private readonly string __folder = Path.Combine(Path.GetTempPath(), "dorsaviotests", Guid.NewGuid().ToString());
 
         private const string __eml =
             "Received: from mx.example.org by mail.example.net; Tue, 03 Mar 2026 10:05:00 +0000\r\n" +
@@ -127,7 +128,8 @@ namespace DorsaVio.Tests
             {
                 MailBuilder builder = new MailBuilder();
                 builder.Subject = "#~" + (++uid) + "-3~#";
-                builder.AddAttachment(partFilePath);
+                // ein Absender, der den Ordner im Namen des Anhangs mitschickt
+                builder.AddAttachment(partFilePath).FileName = (uid == 3 ? "teile/" : "") + Path.GetFileName(partFilePath);
                 IMail part = builder.Create();
                 part.ListOwner.Add("gross");
                 part.Save(Path.Combine(splitFolder, uid + ".eml"));
@@ -143,6 +145,19 @@ namespace DorsaVio.Tests
 
             Assert.Equal(Path.Combine(__folder, "gross.eml"), merged);
             Assert.Equal(original, File.ReadAllBytes(merged));
+        }
+
+        [Fact]
+        public void ACopiedEMailStaysUnmarkedInItsFolder()
+        {
+            string eMailFilePath = Path.Combine(__folder, "4711.eml");
+            string copyFolder = Path.Combine(__folder, "kopie");
+            File.WriteAllText(eMailFilePath, __eml);
+
+            Assert.True(new MailManager()._copyMoveEMailToLocalFolder(eMailFilePath, Path.Combine(copyFolder, "4711.eml"), true, MailManager.EMailState.Read, false, false));
+            Assert.True(File.Exists(eMailFilePath));
+            Assert.Equal("Read", new EMailGridObject()._loadEMailState(copyFolder, "4711"));
+            Assert.Null(new EMailGridObject()._loadEMailState(__folder, "4711"));
         }
 
         [Fact]

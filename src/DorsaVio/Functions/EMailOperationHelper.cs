@@ -264,7 +264,7 @@ namespace DorsaVio.Functions
                             if (!string.IsNullOrEmpty(eMalAttachment.SafeFileName) && !eMalAttachment.SafeFileName.EndsWith(".dat"))
                             {
                                 // bei bekommen des Attachments muss die MessageID verwendet werden suche eMail.MessageID
-                                eMailAttachemntPath = Path.Combine(Path.GetDirectoryName(eMailFilePath), "__" + eMail.MessageID + "\\" + eMalAttachment.SafeFileName);
+                                eMailAttachemntPath = Path.Combine(Path.GetDirectoryName(eMailFilePath), "__" + Format._removeInvalidChars(eMail.MessageID, Path.GetInvalidFileNameChars()) + "\\" + eMalAttachment.SafeFileName);
                                 eMailAttachemntPath = eMailAttachemntPath.Replace("/", "\\").Replace("\\\\", "\\");
                                 IO._createFolder(Path.GetDirectoryName(eMailAttachemntPath), true);
                                 if (!IO._existFile(eMailAttachemntPath))
@@ -482,7 +482,7 @@ namespace DorsaVio.Functions
         /// saves the E-Mail, the E-Mail is interpreted (.eml.ext) and the underlying E-Mail (.eml) is saved.
         /// </summary>
         /// <param name="saveAsPDF">saves the displayed E-Mail as PDF instead</param>
-        public static void _saveEMail(bool saveAsPDF = false)
+        public static async void _saveEMail(bool saveAsPDF = false)
         {
             try
             {
@@ -538,8 +538,7 @@ namespace DorsaVio.Functions
                                 CoreWebView2PrintSettings Settings = RunTime.__webBrowserNew.CoreWebView2.Environment.CreatePrintSettings();
                                 // Enable page background rendering for PDF print
                                 Settings.ShouldPrintBackgrounds = true;
-                                RunTime.__webBrowserNew.CoreWebView2.PrintToPdfAsync(saveFileDialog.FileName, Settings);
-                                Task.Delay(2500).Wait();
+                                await RunTime.__webBrowserNew.CoreWebView2.PrintToPdfAsync(saveFileDialog.FileName, Settings);
                             }
 
                             if (IO._existFile(saveFileDialog.FileName))
@@ -1175,9 +1174,9 @@ namespace DorsaVio.Functions
                             if (eMail != null && eMail.Attachments != null && eMail.Attachments.Count == 1 && !string.IsNullOrEmpty(eMail.Attachments[0].FileName))
                             {
                                 readyToMergeCount++;
-                                eMail.Attachments[0].Save(Path.Combine(splittedEMailFolder, eMail.Attachments[0].FileName));
+                                eMail.Attachments[0].Save(Path.Combine(splittedEMailFolder, Path.GetFileName(eMail.Attachments[0].FileName)));
 
-                                uniqueID = eMail.ListOwner[0] + ".eml";
+                                uniqueID = Path.GetFileName(eMail.ListOwner[0]) + ".eml";
                             }
                         }
 

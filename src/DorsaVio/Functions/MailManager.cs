@@ -914,7 +914,6 @@ namespace DorsaVio.Functions
                             IO._copyFolder(fromFilePath, toFilePath);
                             if (setEMailState == true)
                             {
-                                result = EMailStateHelper._setEmailStateInfo(fromFilePath, EMailState.Delete);
                                 result = EMailStateHelper._setEmailStateInfo(toFilePath, eMailState);
                             }
                             else
@@ -1137,6 +1136,7 @@ namespace DorsaVio.Functions
                                 if (imap.Socket.Connected == false)
                                 {
                                     imap.Connect(this.__eMailAccount.__serverIncoming);
+                                    imap.StartTLS();
                                 }
                             }
                         }
@@ -1193,6 +1193,7 @@ namespace DorsaVio.Functions
                                 if (pop3.Socket.Connected == false)
                                 {
                                     pop3.Connect(this.__eMailAccount.__serverIncoming);
+                                    pop3.StartTLS();
                                 }
                             }
                         }
@@ -1246,6 +1247,7 @@ namespace DorsaVio.Functions
                                 if (smtp.Socket.Connected == false)
                                 {
                                     smtp.Connect(this.__eMailAccount.__serverOutgoing);
+                                    smtp.StartTLS();
                                 }
                             }
                         }
@@ -1300,7 +1302,10 @@ namespace DorsaVio.Functions
                     {
                         if (this.__eMailAccount._isGoogleGMailAccount == true)
                         {
-                            _loginImapOAUTH2();
+                            if (_loginImapOAUTH2() == false)
+                            {
+                                throw new Exception("OAuth2 login failed");
+                            }
                         }
                         else
                         {
@@ -1609,7 +1614,7 @@ namespace DorsaVio.Functions
                             }
                             catch
                             {
-                                result = true;
+                                result = false;
                             }
                         }
                         try
@@ -1618,7 +1623,7 @@ namespace DorsaVio.Functions
                             {
                                 this.__eMailAccount.__serverOutgoingPort = ((System.Net.IPEndPoint)this.__eMailAccount.__smtp.Socket.RemoteEndPoint).Port;
                             }
-                            result = this._sendEMail(null, this.__eMailAccount.__eMailAddress, null, null, "Test EMail", body, null, null, false, false);
+                            result = this._sendEMail(null, this.__eMailAccount.__eMailAddress, null, null, "Test EMail", body, null, null, false, false) && result;
                         }
                         catch (Exception exception)
                         {
@@ -1855,21 +1860,6 @@ namespace DorsaVio.Functions
                                     if (sendMessageResult.Status == Limilabs.Client.SMTP.SendMessageStatus.Accepted)
                                     {
                                         result = true;
-                                        if (readReceipt == true)
-                                        {
-                                            try
-                                            {
-                                                IMail readReceiptEMail = new ReadReceiptBuilder(eMail)
-                                                    .WasDisplayed(new MailBox(this.__eMailAccount.__eMailAddress))
-                                                    .Create();
-
-                                                this.__eMailAccount.__smtp.SendMessage(readReceiptEMail);
-                                            }
-                                            catch
-                                            {
-
-                                            }
-                                        }
                                         if (this.__eMailAccount.__connectionType == EMailAccount.ConnectionType.IMAP)
                                         {
                                             resultUpload = this._uploadEMail(EMailFolderType.Sent, eMail);
@@ -2102,6 +2092,10 @@ namespace DorsaVio.Functions
             catch (Exception exception)
             {
                 ErrorHandling._writeToLogFile("MailManager", "_sendSplittedEMail", exception);
+            }
+            finally
+            {
+                this._disconnectEMailAccount();
             }
             return result;
         }
@@ -2561,6 +2555,10 @@ namespace DorsaVio.Functions
             {
                 ErrorHandling._writeToLogFile("MailManager", "_getEMailAccountFolderName", exception);
                 result = null;
+            }
+            finally
+            {
+                this._disconnectEMailAccount();
             }
             return result;
         }
