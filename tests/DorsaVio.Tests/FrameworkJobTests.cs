@@ -16,6 +16,7 @@ namespace DorsaVio.Tests
             Assert.Contains("<a href=\"https://example.org/a?b=1\">https://example.org/a?b=1</a>", linked);
             Assert.Contains("<a href=\"https://x.example/\">x</a>", linked);
             Assert.DoesNotContain("href=\"<a", linked);
+            Assert.Contains("<a href=\"https://example.org/a?b=1&amp;c=&quot;d\">", HtmlParserHelper._convertUrlsToLinks("<p>https://example.org/a?b=1&amp;c=\"d</p>"));
         }
 
         [Fact]

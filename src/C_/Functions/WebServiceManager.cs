@@ -147,15 +147,15 @@ namespace DorsaVio.Functions
 
                             case "Default":
                             case "AUTO Ssl/Tls":
-                                result.__serverIncomingSSLTLS = System.Security.Authentication.SslProtocols.Default;
+                                result.__serverIncomingSSLTLS = System.Security.Authentication.SslProtocols.Tls12;
                                 break;
 
                             case "Ssl2":
-                                result.__serverIncomingSSLTLS = System.Security.Authentication.SslProtocols.Ssl2;
+                                result.__serverIncomingSSLTLS = System.Security.Authentication.SslProtocols.Tls12;
                                 break;
 
                             case "Ssl3":
-                                result.__serverIncomingSSLTLS = System.Security.Authentication.SslProtocols.Ssl3;
+                                result.__serverIncomingSSLTLS = System.Security.Authentication.SslProtocols.Tls12;
                                 break;
 
                             case "Tls":
@@ -183,15 +183,15 @@ namespace DorsaVio.Functions
 
                             case "Default":
                             case "AUTO Ssl/Tls":
-                                result.__serverOutgoingSSLTLS = System.Security.Authentication.SslProtocols.Default;
+                                result.__serverOutgoingSSLTLS = System.Security.Authentication.SslProtocols.Tls12;
                                 break;
 
                             case "Ssl2":
-                                result.__serverOutgoingSSLTLS = System.Security.Authentication.SslProtocols.Ssl2;
+                                result.__serverOutgoingSSLTLS = System.Security.Authentication.SslProtocols.Tls12;
                                 break;
 
                             case "Ssl3":
-                                result.__serverOutgoingSSLTLS = System.Security.Authentication.SslProtocols.Ssl3;
+                                result.__serverOutgoingSSLTLS = System.Security.Authentication.SslProtocols.Tls12;
                                 break;
 
                             case "Tls":
@@ -215,6 +215,7 @@ namespace DorsaVio.Functions
             }
             catch (Exception ex)
             {
+                result = null;
                 ErrorHandling._writeToLogFile("WebServiceManager", "_getEMailAccountSettings", ex);
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 
 namespace DorsaVio.Functions
@@ -17,18 +18,20 @@ namespace DorsaVio.Functions
             {
                 if (!String.IsNullOrEmpty(html))
                 {
-                    var webBrowser = new System.Windows.Forms.WebBrowser();
-                    webBrowser.Navigate("about:blank;");
-                    webBrowser.ScriptErrorsSuppressed = true;
-                    webBrowser.Document.OpenNew(false);
-                    webBrowser.Document.Write(html);
-                    if (webBrowser.Document.Body != null)
+                    using (var webBrowser = new System.Windows.Forms.WebBrowser())
                     {
-                        parserState = ParserState.noParseElements;
-                        _parseToValidEMailHTML(webBrowser.Document.Body);
-                        if (parserState == ParserState.parseElements)
+                        webBrowser.Navigate("about:blank;");
+                        webBrowser.ScriptErrorsSuppressed = true;
+                        webBrowser.Document.OpenNew(false);
+                        webBrowser.Document.Write(html);
+                        if (webBrowser.Document.Body != null)
                         {
-                            result = webBrowser.Document.Window.Document.GetElementsByTagName("HTML")[0].OuterHtml;
+                            parserState = ParserState.noParseElements;
+                            _parseToValidEMailHTML(webBrowser.Document.Body);
+                            if (parserState == ParserState.parseElements)
+                            {
+                                result = webBrowser.Document.Window.Document.GetElementsByTagName("HTML")[0].OuterHtml;
+                            }
                         }
                     }
                 }
@@ -98,7 +101,7 @@ namespace DorsaVio.Functions
             {
                 if (!Regex.IsMatch(tagSplit[i], htmlTagPattern))
                 {
-                    tagSplit[i] = Regex.Replace(tagSplit[i], httpsPattern, match => $"<a href=\"{match.Value}\">{match.Value}</a>");
+                    tagSplit[i] = Regex.Replace(tagSplit[i], httpsPattern, match => $"<a href=\"{WebUtility.HtmlEncode(WebUtility.HtmlDecode(match.Value))}\">{match.Value}</a>");
                 }
             }
 

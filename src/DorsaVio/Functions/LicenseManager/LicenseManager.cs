@@ -295,7 +295,7 @@ namespace DorsaVio.Functions
                 string newestVersion = RunTime._webServiceManager._getData("getcydanodownloadversion", null);
                 if (!string.IsNullOrEmpty(RunTime.__version) && Validation._isNumeric(RunTime.__version.Replace(".", "")) && !string.IsNullOrEmpty(newestVersion) && Validation._isNumeric(newestVersion.Replace(".", "")))
                 {
-                    if (Format._convertToInt(newestVersion.Replace(".", "")) > Format._convertToInt(RunTime.__version.Replace(".", "")))
+                    if (new Version(newestVersion) > new Version(RunTime.__version))
                     {
                         returnValue = true;
                     }

@@ -35,6 +35,8 @@ namespace DorsaVio.Functions
         public void _reset()
         {
             __hidden = false;
+            __newFolderName = null;
+            __columnState = null;
             __eMailFolderType = MailManager.EMailFolderType.InBox;
         }
 
@@ -85,9 +87,9 @@ namespace DorsaVio.Functions
                                     }
                                     if (s.StartsWith("newfoldername:"))
                                     {
-                                        __newFolderName = s.Split(':')[1];
+                                        __newFolderName = s.Substring("newfoldername:".Length);
                                     }
-                                    if (s.StartsWith("columnstate:") && s.Split(':')[1].IndexOf("|") > 0)
+                                    if (s.StartsWith("columnstate:") && s.Split(':')[1].Trim().Length > 0)
                                     {
                                         __columnState = s.Split(':')[1].Trim().Split('|');
                                     }
