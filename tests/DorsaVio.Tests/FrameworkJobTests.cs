@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.IO;
 using DorsaVio.Functions;
 using Xunit;
 
@@ -46,6 +48,39 @@ namespace DorsaVio.Tests
                     Assert.Equal(new Size(200, 100), image.Size);
                 }
             }
+        }
+
+        [Fact]
+        public void FilesOfSeveralTypesAreFoundInSubfoldersToo()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "DorsaVioTests", Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            File.WriteAllText(Path.Combine(folder, "a.png"), "");
+            File.WriteAllText(Path.Combine(folder, "sub", "b.jpg"), "");
+
+            Assert.Equal(2, IO._getStringArrayFileNames(folder, SearchOption.AllDirectories, "*.png;*.jpg").Length);
+            Assert.Single(IO._getStringArrayFileNames(folder, SearchOption.TopDirectoryOnly, "*.png;*.jpg"));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void AContactKeepsItsWholeNoteAndImportedContactsOnlyTheirOwnPhoto()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "DorsaVioTests", Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "anna@example.org.vcd"), "FirstName=Anna" + Environment.NewLine + "Note=1+1=2" + Environment.NewLine + "Alias=A=B" + Environment.NewLine);
+            File.WriteAllText(Path.Combine(folder, "kontakte.vcf"),
+                "BEGIN:VCARD\r\nVERSION:2.1\r\nN:Beispiel;Anna\r\nPHOTO;TYPE=JPEG;ENCODING=BASE64:/9j/4AAQ\r\nEND:VCARD\r\n" +
+                "BEGIN:VCARD\r\nVERSION:2.1\r\nN:Muster;Bernd\r\nEND:VCARD\r\n");
+
+            VisitCard card = new VisitCardManager()._loadVCard(Path.Combine(folder, "anna@example.org.vcd"));
+            Assert.Equal("1+1=2", card.__note);
+            Assert.Equal("A=B", card.__alias);
+
+            var imported = new VisitCardManager()._loadVisiCarsdFromVCF(Path.Combine(folder, "kontakte.vcf"));
+            Assert.Equal("/9j/4AAQ", imported[0].__imageImportStream);
+            Assert.True(string.IsNullOrEmpty(imported[1].__imageImportStream));
+            Directory.Delete(folder, true);
         }
     }
 }

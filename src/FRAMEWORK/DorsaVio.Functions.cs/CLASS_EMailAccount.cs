@@ -171,7 +171,7 @@ namespace DorsaVio.Functions
                     }
 
                     string strAccount = __eMailAddress.Trim().Replace("|", "-") + "|";
-                    strAccount += __eMailAddress.Trim().Replace("|", "-") + "|";
+                    strAccount += Format._replaceIsNullOrEmpty(__accountName, __eMailAddress).Trim().Replace("|", "-") + "|";
                     strAccount += __serverIncoming.Trim().Replace("|", "-") + "|";
                     strAccount += __serverOutgoing.Trim().Replace("|", "-") + "|";
                     strAccount += __userName.Trim().Replace("|", "-") + "|";

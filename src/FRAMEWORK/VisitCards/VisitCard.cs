@@ -136,7 +136,7 @@ namespace DorsaVio.Functions
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(__imageName))
+                    if (!string.IsNullOrEmpty(__eMailAddress))
                     {
                         string photoFolder = Path.Combine(RunTime.__applicationEMailPath, "VCards");
                         if (
@@ -152,7 +152,7 @@ namespace DorsaVio.Functions
                             photoFolder = Path.Combine(photoFolder, "Connect");
                         }
                         photoFolder = photoFolder.Replace("/", @"\").Replace(@"\\", @"\");
-                        return Path.Combine(photoFolder, __eMailAddress);
+                        return Path.Combine(photoFolder, __eMailAddress + ".vcd");
                     }
                     return null;
                 }
@@ -494,10 +494,10 @@ namespace DorsaVio.Functions
                                     switch (cLine.Split('=')[0].Trim().ToLower())
                                     {
                                         case "note":
-                                            rVisiCard.__note = cLine.Split('=')[1].Trim().Replace("#br#", Environment.NewLine);
+                                            rVisiCard.__note = cLine.Substring(cLine.IndexOf("=") + 1).Trim().Replace("#br#", Environment.NewLine);
                                             break;
                                         case "alias":
-                                            rVisiCard.__alias = cLine.Split('=')[1].Trim();
+                                            rVisiCard.__alias = cLine.Substring(cLine.IndexOf("=") + 1).Trim();
                                             break;
                                         case "city":
                                             rVisiCard.__city = cLine.Split('=')[1].Trim();
@@ -588,10 +588,10 @@ namespace DorsaVio.Functions
                                 switch (cLine.Split('=')[0].Trim().ToLower())
                                 {
                                     case "note":
-                                        rVisiCard.__note = cLine.Split('=')[1].Trim().Replace("#br#", Environment.NewLine);
+                                        rVisiCard.__note = cLine.Substring(cLine.IndexOf("=") + 1).Trim().Replace("#br#", Environment.NewLine);
                                         break;
                                     case "alias":
-                                        rVisiCard.__alias = cLine.Split('=')[1].Trim();
+                                        rVisiCard.__alias = cLine.Substring(cLine.IndexOf("=") + 1).Trim();
                                         break;
                                     case "city":
                                         rVisiCard.__city = cLine.Split('=')[1].Trim();
@@ -666,8 +666,8 @@ namespace DorsaVio.Functions
                             VisitCard oneVisitCard = new VisitCard();
                             oneVisitCard.__alias = vCard.NickName ?? "";
                             oneVisitCard.__business = false;
-                            oneVisitCard.__city = vCard.Addresses?.FirstOrDefault().Locality ?? "";
-                            oneVisitCard.__country = vCard.Addresses?.FirstOrDefault().Country ?? "";
+                            oneVisitCard.__city = vCard.Addresses?.FirstOrDefault()?.Locality ?? "";
+                            oneVisitCard.__country = vCard.Addresses?.FirstOrDefault()?.Country ?? "";
                             oneVisitCard.__creationDateTime = DateTime.Now;
                             oneVisitCard.__enableConnect = false;
                             oneVisitCard.__firstName = vCard.FirstName ?? "";
@@ -675,14 +675,14 @@ namespace DorsaVio.Functions
                             oneVisitCard.__lastChangeDateTime = DateTime.Now;
                             oneVisitCard.__lastName = vCard.LastName ?? "";
                             oneVisitCard.__note = vCard.Note ?? "";
-                            oneVisitCard.__phonePrivate = vCard.Telephones?.FirstOrDefault().Number ?? "";
+                            oneVisitCard.__phonePrivate = vCard.Telephones?.FirstOrDefault()?.Number ?? "";
                             oneVisitCard.__phoneWork = "";
-                            oneVisitCard.__streetHouseNumber = vCard.Addresses?.FirstOrDefault().Street ?? "";
+                            oneVisitCard.__streetHouseNumber = vCard.Addresses?.FirstOrDefault()?.Street ?? "";
                             oneVisitCard.__vCardType = MailManager.VCardType.Private;
-                            oneVisitCard.__zipCode = vCard.Addresses?.FirstOrDefault().PostalCode ?? "";
-                            oneVisitCard.__eMailAddress = vCard.Emails?.FirstOrDefault().EmailAddress ?? "";
+                            oneVisitCard.__zipCode = vCard.Addresses?.FirstOrDefault()?.PostalCode ?? "";
+                            oneVisitCard.__eMailAddress = vCard.Emails?.FirstOrDefault()?.EmailAddress ?? "";
                             oneVisitCard.__birtday = vCard.BirthDay ?? DateTime.MinValue;
-                            oneVisitCard.__imageImportStream = _getVCFPhotoStream(vCard.Photo?.Contents, filePath);
+                            oneVisitCard.__imageImportStream = _getVCFPhotoStream(vCard.Photo?.Contents, filePath, rVisitCards.Count);
 
                             rVisitCards.Add(oneVisitCard);
                         }
@@ -696,12 +696,12 @@ namespace DorsaVio.Functions
             return rVisitCards;
         }
 
-        private string _getVCFPhotoStream(string imageStream, string filePath)
+        private string _getVCFPhotoStream(string imageStream, string filePath, int index)
         {
             string r = imageStream;
             if (string.IsNullOrEmpty(imageStream))
             {
-                string vcfContent = IO._getFileStream(filePath);
+                string vcfContent = Regex.Split(IO._getFileStream(filePath), "BEGIN:VCARD", RegexOptions.IgnoreCase).ElementAtOrDefault(index + 1) ?? "";
 
                 string photoPattern = @"PHOTO;TYPE=JPEG;ENCODING=BASE64:\s*([\s\S]*?)(?=\s*\n[A-Z])";
                 Match match = Regex.Match(vcfContent, photoPattern, RegexOptions.Singleline);
@@ -923,7 +923,7 @@ namespace DorsaVio.Functions
                                 rVisitCardConnectionState.__offlineDateTime = DateTime.Now;
                                 rVisitCardConnectionState.__onlineDateTime = DateTime.Now.AddHours(-1);
 
-                                _saveVCardConnectState(visitCard, visitCard.__vCardType, rVisitCardConnectionState);
+                                _saveVCardConnectState(visitCard, vCardType, rVisitCardConnectionState);
                             }
                         }
                     }

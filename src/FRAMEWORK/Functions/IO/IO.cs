@@ -175,7 +175,7 @@ namespace DorsaVio.Functions
                                 searchPatterns[i] = searchPatterns[i].Trim().ToLower();
                             }
                         }
-                        result = Directory.GetFiles(filePath).Where((file) => { return searchPatterns.Any(file.ToLower().EndsWith); }).ToArray();
+                        result = Directory.GetFiles(filePath, "*", searchOption).Where((file) => { return searchPatterns.Any(file.ToLower().EndsWith); }).ToArray();
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace DorsaVio.Functions
                                     searchPatterns[i] = searchPatterns[i].Trim().ToLower();
                                 }
                             }
-                            result = Directory.GetDirectories(filePath).Where((file) => { return searchPatterns.Any(file.ToLower().EndsWith); }).ToArray();
+                            result = Directory.GetDirectories(filePath, "*", searchOption).Where((file) => { return searchPatterns.Any(file.ToLower().EndsWith); }).ToArray();
                         }
                     }
                 }
@@ -249,7 +249,7 @@ namespace DorsaVio.Functions
             {
                 if (FilePath != null && FilePath.Trim() != "" && File.Exists(FilePath))
                 {
-                    FileStream fileStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                    using FileStream fileStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     StreamReader streamReader = null;
                     if (encoding == null)
                     {
@@ -449,15 +449,22 @@ namespace DorsaVio.Functions
             {
                 if (filePaths != null && filePaths.Length != 0)
                 {
+                    result = true;
                     foreach (string file in filePaths)
                     {
-                        result = _deleteFile(file);
+                        if (!_deleteFile(file))
+                        {
+                            result = false;
+                        }
                     }
                     if (deleteFolder)
                     {
                         foreach (string file in filePaths)
                         {
-                            result = _deleteFolder(file.Substring(0, file.LastIndexOf("\\")));
+                            if (!_deleteFolder(Path.GetDirectoryName(file)))
+                            {
+                                result = false;
+                            }
                         }
                     }
                 }
@@ -595,7 +602,7 @@ namespace DorsaVio.Functions
         /// <param name="folderPath">The folder path</param>
         /// <param name="setFolderPermission">Whether to set full folder permission</param>
         /// <returns>Returns the operation result</returns>
-        public static bool _createFolder(string folderPath, bool setFolderPermission = true)
+        public static bool _createFolder(string folderPath, bool setFolderPermission = false)
         {
             bool result = false;
             try
@@ -664,7 +671,7 @@ namespace DorsaVio.Functions
                     {
                         myEncoding = encoding;
                     }
-                    StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, appendStream, myEncoding);
+                    using StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, appendStream, myEncoding);
                     streamWriter.Write(fileStream);
                     streamWriter.Flush();
                     streamWriter.Close();
@@ -702,7 +709,7 @@ namespace DorsaVio.Functions
                             fileInfo.Refresh();
                         }
                     }
-                    StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, appendStream, Encoding.UTF8);
+                    using StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, appendStream, Encoding.UTF8);
                     streamWriter.Write(htmlStream);
                     streamWriter.Flush();
                     streamWriter.Close();
@@ -1048,9 +1055,14 @@ namespace DorsaVio.Functions
                         _createFolder(unzipFilePath);
                         using (ZipArchive archive = ZipFile.OpenRead(zipFilePath))
                         {
+                            string rootPath = Path.GetFullPath(unzipFilePath).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
                             foreach (ZipArchiveEntry entry in archive.Entries)
                             {
                                 string filePath = Path.GetFullPath(Path.Combine(unzipFilePath, entry.FullName));
+                                if (!filePath.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
+                                {
+                                    continue;
+                                }
                                 filePath = filePath.Replace("/", "\\").Replace("\\\\", "\\");
                                 if (string.IsNullOrEmpty(entry.Name))
                                 {
@@ -1086,6 +1098,7 @@ namespace DorsaVio.Functions
                                         {
                                             _deleteFile(filePath);
                                         }
+                                        _createFolder(Path.GetDirectoryName(filePath));
                                         entry.ExtractToFile(filePath, overwrite);
                                     }
                                 }

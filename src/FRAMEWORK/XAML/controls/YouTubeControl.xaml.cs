@@ -57,14 +57,20 @@ namespace FRAMEWORK.Xaml
 
                         // HINT: apply color also to the title to ensure there are not different text colors anymore
                         TextBlockTitle.Foreground = staticNormalColor;
-                        TextBlockTitle.Effect = null;
+                        if (RunTime._configManager.__extendSettingsDisableShadows || !__useShadowWhenAvailable)
+                        {
+                            TextBlockTitle.Effect = null;
+                        }
                         if (!RunTime._configManager.__extendSettingsDisableShadows && __useShadowWhenAvailable && TextBlockTitle.Effect != null && TextBlockTitle.Effect.GetType() == typeof(DropShadowEffect))
                         {
                             ((DropShadowEffect)TextBlockTitle.Effect).Color = SkinControlsHelper._invertColor(((SolidColorBrush)TextBlockTitle.Foreground).Color).Color;
                         }
 
                         TextBlockLink.Foreground = staticNormalColor;
-                        TextBlockLink.Effect = null;
+                        if (RunTime._configManager.__extendSettingsDisableShadows || !__useShadowWhenAvailable)
+                        {
+                            TextBlockLink.Effect = null;
+                        }
                         if (!RunTime._configManager.__extendSettingsDisableShadows && __useShadowWhenAvailable && TextBlockLink.Effect != null && TextBlockLink.Effect.GetType() == typeof(DropShadowEffect))
                         {
                             ((DropShadowEffect)TextBlockLink.Effect).Color = SkinControlsHelper._invertColor(((SolidColorBrush)TextBlockLink.Foreground).Color).Color;
