@@ -84,6 +84,19 @@ namespace CYDANO.XAML
 
                 if (RunTime._configManager.__enableTextToSpeakDialogs && !String.IsNullOrEmpty(TextBlockMessage.Text)) RunTime._speakManager._speakAsync(TextBlockMessage.Text, RunTime._configManager.__soundVolume, SpeakManager.SpeakState.speak);
             }
+            else
+            {
+                Title = __title;
+                TextBlockTitle.Text = __title;
+                TextBlockMessage.Text = __message;
+                if (!String.IsNullOrEmpty(__confirmText)) TextBoxConfirm.Text = __confirmText;
+                if (!String.IsNullOrEmpty(__buttonCancelText)) ButtonCancel.Content = __buttonCancelText;
+                if (!String.IsNullOrEmpty(__buttonOkText)) ButtonOK.Content = __buttonOkText;
+
+                ControlsHelper._setTextBlockMaxFontSize(TextBlockTitle, 40, 20);
+                ControlsHelper._setTextBlockMaxFontSize(TextBlockMessage, 40, 16);
+                ControlsHelper._setTextBoxMaxFontSize(TextBoxConfirm, 40, 18);
+            }
         }
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)

@@ -138,7 +138,7 @@ namespace DorsaVio.Functions
                     File.WriteAllBytes(filePath, Convert.FromBase64String(base64String));
                 }
             }
-            catch { }
+            catch { return false; }
             return IO._existFile(filePath);
         }
 
@@ -246,8 +246,10 @@ namespace DorsaVio.Functions
             {
                 destHeight = destWidth;
             }
-            imgToResize = new Bitmap(imgToResize, new System.Drawing.Size(destWidth, destHeight));
-            return _compressImage(imgToResize, qualitity);
+            using (imgToResize = new Bitmap(imgToResize, new System.Drawing.Size(destWidth, destHeight)))
+            {
+                return _compressImage(imgToResize, qualitity);
+            }
         }
 
         private static byte[] _compressImage(Image image, ConversionQualitity qualitity)
@@ -279,6 +281,7 @@ namespace DorsaVio.Functions
             if (!string.IsNullOrEmpty(filePath))
             {
                 Image img = _imageFromFile(filePath);
+                if (img == null) return;
                 ImageCodecInfo[] info = ImageCodecInfo.GetImageEncoders();
                 ImageCodecInfo encoder = null;
                 var origionalWidth = img.Width;
@@ -349,6 +352,7 @@ namespace DorsaVio.Functions
             if (!string.IsNullOrEmpty(filePath))
             {
                 Image img = _imageFromFile(filePath);
+                if (img == null) return;
                 ImageCodecInfo[] info = ImageCodecInfo.GetImageEncoders();
                 ImageCodecInfo encoder = null;
                 Bitmap destin = new Bitmap(img.Width, img.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
@@ -400,6 +404,7 @@ namespace DorsaVio.Functions
             if (!string.IsNullOrEmpty(filePath))
             {
                 Image image = _imageFromFile(filePath);
+                if (image == null) return;
                 int origionalWidth = image.Width;
                 int origionalHeight = image.Height;
                 int sourceX = 0;
@@ -424,6 +429,7 @@ namespace DorsaVio.Functions
                 graph.Dispose();
                 image.Dispose();
                 bmp.Save(filePath);
+                bmp.Dispose();
             }
         }
 
@@ -590,6 +596,7 @@ namespace DorsaVio.Functions
                                 {
                                     fileStream.CopyTo(ms);
                                 }
+                                ms.Position = 0;
                                 if (ms != null)
                                 {
                                     result = Image.FromStream(ms);
@@ -608,7 +615,10 @@ namespace DorsaVio.Functions
                                 IO._copyFile(imageFilePath, gifTemFile, true);
                                 if (IO._existFile(gifTemFile))
                                 {
-                                    result = (Image)Image.FromFile(gifTemFile).Clone();
+                                    using (Image gifTemp = Image.FromFile(gifTemFile))
+                                    {
+                                        result = (Image)gifTemp.Clone();
+                                    }
                                     IO._deleteFiles(Path.GetDirectoryName(gifTemFile), SearchOption.TopDirectoryOnly, "*.gif");
                                 }
                                 else
@@ -725,10 +735,8 @@ namespace DorsaVio.Functions
             if (!string.IsNullOrEmpty(base64String))
             {
                 byte[] bytes = Convert.FromBase64String(base64String);
-                using (var ms = new MemoryStream(bytes, 0, bytes.Length))
-                {
-                    return Image.FromStream(ms, true);
-                }
+                // Stream bleibt offen: GDI+ liest das Bild bei Bedarf nach
+                return Image.FromStream(new MemoryStream(bytes, 0, bytes.Length), true);
             }
             else
             {
@@ -738,8 +746,10 @@ namespace DorsaVio.Functions
 
         public static Image _cropImage(Image img, System.Drawing.Rectangle cropArea)
         {
-            Bitmap bmpImage = new Bitmap(img);
-            return bmpImage.Clone(cropArea, bmpImage.PixelFormat);
+            using (Bitmap bmpImage = new Bitmap(img))
+            {
+                return bmpImage.Clone(cropArea, bmpImage.PixelFormat);
+            }
         }
 
         public static DrawingImage _toDrawingImage(this BitmapSource source)
@@ -758,6 +768,7 @@ namespace DorsaVio.Functions
                 SizeF textSize = graphics.MeasureString(text, font);
                 result.Dispose();
                 graphics.Dispose();
+                result = null; // wirft der Konstruktor (leerer Text), kein entsorgtes Bild zurückgeben
                 result = new Bitmap((int)textSize.Width, (int)textSize.Height);
                 graphics = System.Drawing.Graphics.FromImage(result);
                 graphics.Clear(backColor);
