@@ -257,6 +257,7 @@ namespace DorsaVio.Functions
                             if (control.HasItems && control.Items != null && control.Items.Count > 0)
                                 _menueItemsRecursion(control.Items, windowName);
                         }
+                    back = true;
                 }
             }
             catch (Exception ex)
@@ -299,7 +300,7 @@ namespace DorsaVio.Functions
                 if (!string.IsNullOrEmpty(text))
                 {
                     // Remove "shy" char.
-                    text = text.Replace("\u0081", "");
+                    text = text.Replace("\u00AD", "");
                     back = text;
                     if (__elements != null && __elements.Count > 0)
                     {
@@ -308,7 +309,7 @@ namespace DorsaVio.Functions
                         else
                             back = __elements.Find(e => e.Trim().ToLower().StartsWith("::" + text.Trim().ToLower() + "="));
                         if (back != null)
-                            back = back.Split('=')[1].Trim();
+                            back = back.Split(new[] { '=' }, 2)[1].Trim();
                         else
                             back = text;
                     }
@@ -354,7 +355,7 @@ namespace DorsaVio.Functions
                 {
                     back = __elements.Find(e => e.StartsWith(fullControlName + "="));
                     if (back != null)
-                        back = back.Split('=')[1].Trim();
+                        back = back.Split(new[] { '=' }, 2)[1].Trim();
                 }
             }
             catch

@@ -62,6 +62,7 @@ namespace DorsaVio.Functions
                 if (!string.IsNullOrEmpty(soundFilePath) && IO._existFile(soundFilePath))
                 {
                     _setVolume(volume);
+                    if (simpleSound != null) { simpleSound.Dispose(); }
                     simpleSound = new SoundPlayer(soundFilePath);
                     if (playSoundEndless == true)
                     {

@@ -535,7 +535,7 @@ namespace DorsaVio.Functions
                     string ruleString = Newtonsoft.Json.JsonConvert.SerializeObject(rule);
                     string fileName = "RuleAction_" + rule.__name;
                     IO._deleteFile(System.IO.Path.Combine(RunTime.__applicationEMailPath + "\\" + Crypt._enCryptString(fileName, "JalsaVelMAIL") + ".rul"));
-                    _saveRuleAction = IO._createTextFile(System.IO.Path.Combine(RunTime.__applicationEMailPath + "\\" + Convert.ToBase64String(Encoding.UTF8.GetBytes(fileName)) + ".rul"), Crypt._enCryptJalsaVelMailData(ruleString));
+                    _saveRuleAction = IO._createTextFile(System.IO.Path.Combine(RunTime.__applicationEMailPath + "\\" + Convert.ToBase64String(Encoding.UTF8.GetBytes(fileName)).Replace('/', '_') + ".rul"), Crypt._enCryptJalsaVelMailData(ruleString));
                 }
             }
             catch (System.Exception ex)
@@ -555,7 +555,7 @@ namespace DorsaVio.Functions
             {
                 if (!string.IsNullOrEmpty(name))
                 {
-                    string fileName = Convert.ToBase64String(Encoding.UTF8.GetBytes("RuleAction_" + name)) + ".rul";
+                    string fileName = Convert.ToBase64String(Encoding.UTF8.GetBytes("RuleAction_" + name)).Replace('/', '_') + ".rul";
                     string strFileStream = IO._getFileStream(System.IO.Path.Combine(RunTime.__applicationEMailPath, fileName));
                     strFileStream = Crypt._deCryptJalsaVelMAILData(strFileStream);
                     if (strFileStream != null)
@@ -581,7 +581,7 @@ namespace DorsaVio.Functions
             {
                 if (!string.IsNullOrEmpty(name))
                 {
-                    string fileName = Convert.ToBase64String(Encoding.UTF8.GetBytes("RuleAction_" + name)) + ".rul";
+                    string fileName = Convert.ToBase64String(Encoding.UTF8.GetBytes("RuleAction_" + name)).Replace('/', '_') + ".rul";
                     if (IO._existFile(System.IO.Path.Combine(RunTime.__applicationEMailPath, fileName)))
                     {
                         _deleteRuleAction = IO._deleteFile(System.IO.Path.Combine(RunTime.__applicationEMailPath, fileName));

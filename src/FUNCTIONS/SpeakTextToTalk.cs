@@ -37,6 +37,7 @@ namespace DorsaVio.Functions
                     speechSynthesizer.SelectVoiceByHints(VoiceGender.Male, VoiceAge.Adult);
                 }
                 speechSynthesizer.Rate = 0;
+                _init = true;
             }
             catch (System.Exception ex)
             {
@@ -68,6 +69,7 @@ namespace DorsaVio.Functions
                     __speakState = speakState;
                     speechSynthesizer.Volume = _volume;
                     speechSynthesizer.SpeakAsync(text);
+                    speechSynthesizer.SpeakCompleted -= SpeechSynthesizer_SpeakCompleted;
                     speechSynthesizer.SpeakCompleted += SpeechSynthesizer_SpeakCompleted;
                 }
             }
@@ -107,6 +109,8 @@ namespace DorsaVio.Functions
                 try
                 {
                     speechSynthesizer.SpeakAsyncCancelAll();
+                    // Pausierte Ausgabe fortsetzen, sonst bleibt sie pausiert und neuer Text wird nicht gesprochen
+                    if (speechSynthesizer.State == System.Speech.Synthesis.SynthesizerState.Paused) { speechSynthesizer.Resume(); }
                 }
                 catch
                 {
@@ -196,12 +200,12 @@ namespace DorsaVio.Functions
         public void Start()
         {
             // Benutze fortlaufende Spracherkennung
-            speechRecognitionEngine.RecognizeAsync(RecognizeMode.Multiple);
+            if (speechRecognitionEngine != null) { speechRecognitionEngine.RecognizeAsync(RecognizeMode.Multiple); }
         }
 
         public void Stop()
         {
-            speechRecognitionEngine.RecognizeAsyncCancel();
+            if (speechRecognitionEngine != null) { speechRecognitionEngine.RecognizeAsyncCancel(); }
         }
     }
 }

@@ -17,6 +17,7 @@ namespace DorsaVio.Functions
                 {
                     process.WaitForExit();
                 }
+                if (process != null) { process.Dispose(); }
                 result = true;
             }
             catch (Exception ex)

@@ -103,6 +103,10 @@ namespace DorsaVio.Functions
                         {
                             result = true;
                         }
+                        else
+                        {
+                            result = false;
+                        }
                     }
                 }
             }

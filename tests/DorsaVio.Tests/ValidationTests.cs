@@ -22,6 +22,8 @@ namespace DorsaVio.Tests
             Assert.False(Validation._isGUID("3f2504e04f8911d39a0c0305e82c3301"));
             Assert.False(Validation._isGUID("12345"));
             Assert.False(Validation._isGUID(null));
+            Assert.False(Validation._isGUID("00000000-0000-0000-0000-000000000000", false));
+            Assert.True(Validation._isGUID("00000000-0000-0000-0000-000000000000", true));
         }
 
         [Fact]
