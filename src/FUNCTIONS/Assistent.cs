@@ -224,7 +224,7 @@ namespace DorsaVio.Functions
                                 {
                                     countPngFiles = pngfiles.Length;
                                 }
-                                if (!Directory.Exists(gifFolder) || countPngFiles > countFrames)
+                                if (!Directory.Exists(gifFolder) || countPngFiles < countFrames)
                                 {
                                     IO._createFolder(gifFolder, true);
                                     Image[] imagesToConvert = ImageFunctions._getFrameSequenceImages(image, progressBarDialog);
@@ -240,6 +240,7 @@ namespace DorsaVio.Functions
                                                 progressBarDialog._setProgressBarValue(null, null, percent);
                                             }
                                             imageToConvert.Save(Path.Combine(gifFolder, countPngFiles.ToString() + ".png"), System.Drawing.Imaging.ImageFormat.Png);
+                                            imageToConvert.Dispose();
                                             if (!IO._existFile(Path.Combine(gifFolder, countPngFiles.ToString() + ".png")))
                                             {
                                                 IO._deleteFolder(gifFolder);
@@ -249,6 +250,7 @@ namespace DorsaVio.Functions
                                         }
                                     }
                                 }
+                                image.Dispose();
                             }
                         }
                     }

@@ -251,7 +251,7 @@ namespace DorsaVio.Functions
                                     }
 
                                     if (label.Name.Equals("LabelCallEMailAccounts", StringComparison.InvariantCultureIgnoreCase) == true) {
-                                        __defaultLabelColor = SkinControlsHelper._getColor(controlValue, ((System.Windows.Media.SolidColorBrush)label.Foreground).Color);
+                                        __defaultLabelColor = SkinControlsHelper._getColor(_getControlValue(windowName + "." + label.Name + ".ForeColor"), ((System.Windows.Media.SolidColorBrush)label.Foreground).Color);
                                     }
                                 }
                                 catch {
@@ -303,6 +303,7 @@ namespace DorsaVio.Functions
                             }
                         }
                     }
+                    functionReturnValue = true;
                 }
             }
             catch (Exception ex) {
@@ -327,11 +328,11 @@ namespace DorsaVio.Functions
             {
                 if (__elements != null && control != null && string.IsNullOrEmpty(control.Name) == false && string.IsNullOrEmpty(__themeName) == false) {
 
-                    elements = __elements.FindAll(e => e.StartsWith(control.Name));
+                    elements = __elements.FindAll(e => e.StartsWith(control.Name) || e.StartsWith("::"));
                     if (elements != null && elements.Count > 0) {
 
                         foreach (string element in elements) {
-                            if (string.IsNullOrEmpty(element) == false && element.StartsWith(control.Name) && element.IndexOf("=") > 0) {
+                            if (string.IsNullOrEmpty(element) == false && (element.StartsWith(control.Name) || element.StartsWith("::")) && element.IndexOf("=") > 0) {
 
                                 if (element.StartsWith("::")) {
                                     controlValue = element.Split('=')[1].Trim();
@@ -553,7 +554,7 @@ namespace DorsaVio.Functions
                                     // <windowName>.<controlName>.BackColor
                                     controlValue = _getControlValue(parentControlName + "." + itm.Name + ".BackColor");
                                     if (string.IsNullOrEmpty(controlValue) == false && controlValue.IndexOf(";") > 0 && controlValue.Split(';').Length > 2) {
-                                        itm.Background = new System.Windows.Media.SolidColorBrush(SkinControlsHelper._getColor(controlValue, ((System.Windows.Media.SolidColorBrush)itm.Foreground).Color));
+                                        itm.Background = new System.Windows.Media.SolidColorBrush(SkinControlsHelper._getColor(controlValue, ((System.Windows.Media.SolidColorBrush)itm.Background).Color));
                                     }
 
                                     //main window menue icons / ribbon
@@ -578,7 +579,7 @@ namespace DorsaVio.Functions
                             // Untermenues auch durabrbeiten falls weitere Unterpunkte vorliegen
                             if (itm.HasItems == true && itm.Items != null && itm.Items.Count > 0) {
 
-                                _menueItemsRecursion(itm.Items, parentControlName);
+                                _menueItemsRecursion(itm.Items, parentControlName, setHeader);
                             }
                         }
                     }
@@ -941,11 +942,11 @@ namespace DorsaVio.Functions
                                         if (string.IsNullOrEmpty(RunTime._configManager.__extendSettingsFontFamily) == false) {
                                             treeView.FontFamily = new System.Windows.Media.FontFamily(RunTime._configManager.__extendSettingsFontFamily);
                                         }
-                                        if (RunTime._configManager.__extendSettingsFontSize != 0) {
+                                        if (disableFontSize == false && RunTime._configManager.__extendSettingsFontSize != 0) {
                                             treeView.FontSize = (RunTime._configManager.__extendSettingsFontSize * 1.3333333333333333);
                                         }
 
-                                        if (disableFontSize == false && RunTime._configManager.__extendSettingsForegroundColorEnabled == true || RunTime._configManager.__extendSettingsEnableFontFamily == true) {
+                                        if (RunTime._configManager.__extendSettingsForegroundColorEnabled == true || RunTime._configManager.__extendSettingsEnableFontFamily == true) {
                                             treeView.Foreground = colorValue;
                                         }
                                     }
