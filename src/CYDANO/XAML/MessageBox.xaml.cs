@@ -201,6 +201,7 @@ namespace CYDANO.XAML
                                 case "3": blendOut = DateTime.Now.AddHours(4); break;
                                 case "4": blendOut = DateTime.Now.AddDays(1); break;
                                 case "5": blendOut = DateTime.Now.AddYears(1); break;
+                                case "6": blendOut = DateTime.MaxValue; break; // bis zum Beenden des Programms (nur im Speicher)
                                 default: blendOut = DateTime.Now.AddMinutes(10); break;
                             }
                         MessageBoxHelper._setDialogBlendout(new DialogBlendOut

@@ -1136,7 +1136,10 @@ namespace DorsaVio.Functions
                                 if (imap.Socket.Connected == false)
                                 {
                                     imap.Connect(this.__eMailAccount.__serverIncoming);
-                                    imap.StartTLS();
+                                    if (this.__eMailAccount.__serverIncomingSTARTTLS == false)
+                                    {
+                                        imap.StartTLS();
+                                    }
                                 }
                             }
                         }
@@ -1193,7 +1196,10 @@ namespace DorsaVio.Functions
                                 if (pop3.Socket.Connected == false)
                                 {
                                     pop3.Connect(this.__eMailAccount.__serverIncoming);
-                                    pop3.StartTLS();
+                                    if (this.__eMailAccount.__serverIncomingSTARTTLS == false)
+                                    {
+                                        pop3.StartTLS();
+                                    }
                                 }
                             }
                         }
@@ -1860,6 +1866,21 @@ namespace DorsaVio.Functions
                                     if (sendMessageResult.Status == Limilabs.Client.SMTP.SendMessageStatus.Accepted)
                                     {
                                         result = true;
+                                        if (readReceipt == true)
+                                        {
+                                            try
+                                            {
+                                                IMail readReceiptEMail = new ReadReceiptBuilder(eMail)
+                                                    .WasDisplayed(new MailBox(this.__eMailAccount.__eMailAddress))
+                                                    .Create();
+
+                                                this.__eMailAccount.__smtp.SendMessage(readReceiptEMail);
+                                            }
+                                            catch
+                                            {
+
+                                            }
+                                        }
                                         if (this.__eMailAccount.__connectionType == EMailAccount.ConnectionType.IMAP)
                                         {
                                             resultUpload = this._uploadEMail(EMailFolderType.Sent, eMail);

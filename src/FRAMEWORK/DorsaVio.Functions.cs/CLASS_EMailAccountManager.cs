@@ -55,6 +55,9 @@ namespace DorsaVio.Functions
                         SslProtocols sslIn, sslOut;
                         Enum.TryParse(values[10].Replace("AUTO Ssl/Tls", "Default"), out sslIn);
                         Enum.TryParse(values[11].Replace("AUTO Ssl/Tls", "Default"), out sslOut);
+                        // Default, Ssl2 und Ssl3 lassen veraltete Protokolle zu: wie beim Webservice TLS 1.2
+                        if ((sslIn & (SslProtocols.Ssl2 | SslProtocols.Ssl3)) != 0) sslIn = SslProtocols.Tls12;
+                        if ((sslOut & (SslProtocols.Ssl2 | SslProtocols.Ssl3)) != 0) sslOut = SslProtocols.Tls12;
                         result.Add(new EMailAccount()
                         {
                             __eMailAddress = values[0],

@@ -18,22 +18,21 @@ namespace DorsaVio.Functions
             {
                 if (!String.IsNullOrEmpty(html))
                 {
-                    using (var webBrowser = new System.Windows.Forms.WebBrowser())
+                    var webBrowser = new System.Windows.Forms.WebBrowser();
+                    webBrowser.Navigate("about:blank;");
+                    webBrowser.ScriptErrorsSuppressed = true;
+                    webBrowser.Document.OpenNew(false);
+                    webBrowser.Document.Write(html);
+                    if (webBrowser.Document.Body != null)
                     {
-                        webBrowser.Navigate("about:blank;");
-                        webBrowser.ScriptErrorsSuppressed = true;
-                        webBrowser.Document.OpenNew(false);
-                        webBrowser.Document.Write(html);
-                        if (webBrowser.Document.Body != null)
+                        parserState = ParserState.noParseElements;
+                        _parseToValidEMailHTML(webBrowser.Document.Body);
+                        if (parserState == ParserState.parseElements)
                         {
-                            parserState = ParserState.noParseElements;
-                            _parseToValidEMailHTML(webBrowser.Document.Body);
-                            if (parserState == ParserState.parseElements)
-                            {
-                                result = webBrowser.Document.Window.Document.GetElementsByTagName("HTML")[0].OuterHtml;
-                            }
+                            result = webBrowser.Document.Window.Document.GetElementsByTagName("HTML")[0].OuterHtml;
                         }
                     }
+                    webBrowser.Dispose();
                 }
             }
             catch
