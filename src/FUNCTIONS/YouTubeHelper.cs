@@ -134,9 +134,9 @@ namespace DorsaVio.Functions
             return youTubeIdsFound;
         }
 
-        public static List<YoutTubeControlElement> _getYoutTubeControlElements(YouTubeID.YouTubeType youTubeType)
+        public static List<YouTubeControlElement> _getYouTubeControlElements(YouTubeID.YouTubeType youTubeType)
         {
-            List<YoutTubeControlElement> list = new List<YoutTubeControlElement>();
+            List<YouTubeControlElement> list = new List<YouTubeControlElement>();
             try
             {
                 if(RunTime.__youTubeIDs != null && RunTime.__youTubeIDs.Count > 0)
@@ -148,7 +148,7 @@ namespace DorsaVio.Functions
                         {
                             if (youTubeID != null && string.IsNullOrEmpty(youTubeID.id) == false && string.IsNullOrEmpty(youTubeID.description) == false)
                             {
-                                YoutTubeControlElement youTubeControlElement = new YoutTubeControlElement(youTubeID.id, youTubeID.description);
+                                YouTubeControlElement youTubeControlElement = new YouTubeControlElement(youTubeID.id, youTubeID.description);
                                 list.Add(youTubeControlElement);
                             }
                         }
@@ -157,7 +157,7 @@ namespace DorsaVio.Functions
             }
             catch (Exception ex)
             {
-                ErrorHandling._writeToLogFile("YouTubeHelper", "_getYoutTubeControlElements", ex);
+                ErrorHandling._writeToLogFile("YouTubeHelper", "_getYouTubeControlElements", ex);
             }
             return list;
         }

@@ -49,7 +49,7 @@ namespace CYDANO.XAML
         }
 
         public bool __isIndeterminate = false;
-        public List< DorsaVio.Functions.YoutTubeControlElement> __youTubeIDs;
+        public List< DorsaVio.Functions.YouTubeControlElement> __youTubeIDs;
 
         
         

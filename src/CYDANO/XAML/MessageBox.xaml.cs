@@ -18,7 +18,7 @@ namespace CYDANO.XAML
 
         public bool __dialogBlendout;
 
-        public List<YoutTubeControlElement> __youTubeIDs;
+        public List<YouTubeControlElement> __youTubeIDs;
 
         public MessageBox()
         {
@@ -96,7 +96,7 @@ namespace CYDANO.XAML
                     {
                         this.Width = 850;
                         ColumnDefinitionYouTube.Width = new GridLength(250);
-                        foreach (YoutTubeControlElement youTubeElement in __youTubeIDs)
+                        foreach (YouTubeControlElement youTubeElement in __youTubeIDs)
                         {
                             StackPanelYouTubeControl.Children.Add(new YouTubeControl(youTubeElement.ID, youTubeElement.Title, TextBlockMessage.Foreground, true));
                         }

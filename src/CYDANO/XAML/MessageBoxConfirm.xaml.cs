@@ -16,7 +16,7 @@ namespace CYDANO.XAML
 
         public bool __showOK = true, __showCancel = true;
 
-        public List<YoutTubeControlElement> __youTubeIDs;
+        public List<YouTubeControlElement> __youTubeIDs;
 
         public MessageBoxConfirm()
         {
@@ -63,7 +63,7 @@ namespace CYDANO.XAML
                     {
                         this.Width = 820;
                         ColumnDefinitionYouTube.Width = new GridLength(250);
-                        foreach (YoutTubeControlElement youTubeElement in __youTubeIDs)
+                        foreach (YouTubeControlElement youTubeElement in __youTubeIDs)
                         {
                             StackPanelYouTubeControl.Children.Add(new YouTubeControl(youTubeElement.ID, youTubeElement.Title, TextBlockMessage.Foreground, true));
                         }

@@ -13,7 +13,7 @@ namespace DorsaVio.Functions
         #region MessageBox
 
         public static DialogResult _showMessageBox(string title, string message, bool showOK = true, bool showCancel = false,
-            string buttonOkText = null, string buttonCancelText = null, bool topMost = false, Exception ex = null, List<YoutTubeControlElement> youtTubeIDs = null, bool dialogBlendout = false)
+            string buttonOkText = null, string buttonCancelText = null, bool topMost = false, Exception ex = null, List<YouTubeControlElement> youTubeIDs = null, bool dialogBlendout = false)
         {
             DialogResult dialogResult = DialogResult.Cancel;
             CYDANO.XAML.MessageBox messageBox = null;
@@ -21,7 +21,7 @@ namespace DorsaVio.Functions
             {
                 if (YouTubeHelper.__enableLatestYoutubeIDs)
                 {
-                    if (youtTubeIDs == null || (youtTubeIDs != null && youtTubeIDs.Count == 0)) youtTubeIDs = _getLatestYoutubeIDs();
+                    if (youTubeIDs == null || (youTubeIDs != null && youTubeIDs.Count == 0)) youTubeIDs = _getLatestYoutubeIDs();
                 }
 
                 if (!string.IsNullOrEmpty(message))
@@ -37,7 +37,7 @@ namespace DorsaVio.Functions
                         __buttonCancelText = RunTime._languageManager._getText(buttonCancelText, true),
                         __buttonOkText = RunTime._languageManager._getText(buttonOkText, true),
                         __showOK = showOK,
-                        __youTubeIDs = youtTubeIDs,
+                        __youTubeIDs = youTubeIDs,
                         __dialogBlendout = dialogBlendout
                     };
 
@@ -75,7 +75,7 @@ namespace DorsaVio.Functions
         }
 
         public static DialogResultExtend _showMessageBoxConfirm(string title, string message, string confirmText, bool showOK = true, bool showCancel = false,
-            string buttonOkText = null, string buttonCancelText = null, List<YoutTubeControlElement> youtTubeIDs = null)
+            string buttonOkText = null, string buttonCancelText = null, List<YouTubeControlElement> youTubeIDs = null)
         {
             DialogResultExtend dialogResult = new DialogResultExtend { __dialogResult = DialogResult.Cancel, __resultObjects = null }; ;
             CYDANO.XAML.MessageBoxConfirm messageBoxConfirm = null;
@@ -94,7 +94,7 @@ namespace DorsaVio.Functions
                         __buttonCancelText = RunTime._languageManager._getText(buttonCancelText, true),
                         __buttonOkText = RunTime._languageManager._getText(buttonOkText, true),
                         __showOK = showOK,
-                        __youTubeIDs = youtTubeIDs,
+                        __youTubeIDs = youTubeIDs,
                         __confirmText = confirmText,
                         WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen,
                         Icon = null,
@@ -123,7 +123,7 @@ namespace DorsaVio.Functions
         }
 
         public static CYDANO.XAML.ProgressBarDialog _showProgressBarDialog(string title, string message, string stateText, int stateValue,
-                bool isIndeterminate = false, List<YoutTubeControlElement> youTubeIDs = null)
+                bool isIndeterminate = false, List<YouTubeControlElement> youTubeIDs = null)
         {
             CYDANO.XAML.ProgressBarDialog progressBarDialog = null;
             try
@@ -154,14 +154,14 @@ namespace DorsaVio.Functions
             return progressBarDialog;
         }
 
-        public static DialogResult _showMessageBox(MessageBoxType messageBoxType, string title, string message, List<YoutTubeControlElement> youtTubeIDs)
+        public static DialogResult _showMessageBox(MessageBoxType messageBoxType, string title, string message, List<YouTubeControlElement> youTubeIDs)
         {
             DialogResult dialogResult = DialogResult.Cancel;
             try
             {
                 if ((messageBoxType == MessageBoxType.SystemError && !RunTime._configManager.__showOnlyErrorDialogs) || messageBoxType != MessageBoxType.SystemError)
                 {
-                    dialogResult = _showMessageBox(title, message, true, false, null, null, true, null, youtTubeIDs);
+                    dialogResult = _showMessageBox(title, message, true, false, null, null, true, null, youTubeIDs);
                 }
             }
             catch (Exception ex)
@@ -177,14 +177,14 @@ namespace DorsaVio.Functions
         }
 
         public static DialogResult _showMessageBox(MessageBoxType messageBoxType, string title, string message,
-            bool showOK = true, bool showCancel = false, string buttonOkText = null, string buttonCancelText = null, List<YoutTubeControlElement> youtTubeIDs = null, bool dialogBlendout = false)
+            bool showOK = true, bool showCancel = false, string buttonOkText = null, string buttonCancelText = null, List<YouTubeControlElement> youTubeIDs = null, bool dialogBlendout = false)
         {
             DialogResult dialogResult = DialogResult.Cancel;
             try
             {
                 if ((messageBoxType == MessageBoxType.SystemError && !RunTime._configManager.__showOnlyErrorDialogs) || messageBoxType != MessageBoxType.SystemError)
                 {
-                    dialogResult = _showMessageBox(title, message, showOK, showCancel, buttonOkText, buttonCancelText, messageBoxType != MessageBoxType.SystemError, null, youtTubeIDs, dialogBlendout);
+                    dialogResult = _showMessageBox(title, message, showOK, showCancel, buttonOkText, buttonCancelText, messageBoxType != MessageBoxType.SystemError, null, youTubeIDs, dialogBlendout);
                 }
             }
             catch (Exception ex)
@@ -240,12 +240,12 @@ namespace DorsaVio.Functions
             return dialogResult;
         }
 
-        public static DialogResult _showExceptionMessageBox(string title, string message, Exception ex, List<YoutTubeControlElement> youtTubeIDs = null)
+        public static DialogResult _showExceptionMessageBox(string title, string message, Exception ex, List<YouTubeControlElement> youTubeIDs = null)
         {
             DialogResult dialogResult = DialogResult.Cancel;
             try
             {
-                dialogResult = _showMessageBox(title, message, true, false, null, null, false, ex, youtTubeIDs);
+                dialogResult = _showMessageBox(title, message, true, false, null, null, false, ex, youTubeIDs);
             }
             catch (Exception ex1)
             {
@@ -259,38 +259,38 @@ namespace DorsaVio.Functions
             return dialogResult;
         }
 
-        private static List<YoutTubeControlElement> _getLatestYoutubeIDs()
+        private static List<YouTubeControlElement> _getLatestYoutubeIDs()
         {
-            List<YoutTubeControlElement> youTubeIDs = YouTubeHelper._getYoutTubeControlElements(YouTubeID.YouTubeType.Latest);
+            List<YouTubeControlElement> youTubeIDs = YouTubeHelper._getYouTubeControlElements(YouTubeID.YouTubeType.Latest);
             if (youTubeIDs != null && youTubeIDs.Count > 0) return youTubeIDs;
 
-            youTubeIDs = new List<YoutTubeControlElement>();
+            youTubeIDs = new List<YouTubeControlElement>();
 
             if (RunTime._languageManager.__activeLanguage == RunTime.__languages.de)
             {
-                youTubeIDs.Add(new YoutTubeControlElement("P_eVb_-UMQE", "Funktionen im Überblick"));
-                youTubeIDs.Add(new YoutTubeControlElement("SB1G80dWijM", "Standard E-Mail Vorlagen"));
-                youTubeIDs.Add(new YoutTubeControlElement("akg8O9KrLR4", "E-Mail Spalten anpassen"));
-                youTubeIDs.Add(new YoutTubeControlElement("HWviEvgAGvU", "5 Fakten zur Lizenz"));
-                youTubeIDs.Add(new YoutTubeControlElement("aBtheEqqf6k", "E-Mail Ordner verwalten"));
-                youTubeIDs.Add(new YoutTubeControlElement("n8JmEn5po9E", "Oberfläche gestalten Teil 2"));
-                youTubeIDs.Add(new YoutTubeControlElement("fEf77kVqkkU", "Oberfläche gestalten Teil 1"));
-                youTubeIDs.Add(new YoutTubeControlElement("I57tV0Hrq0E", "Google Mail / Gmail Konto"));
-                youTubeIDs.Add(new YoutTubeControlElement("e0XRqOjNlUM", "E-Mail Konto einbinden"));
-                youTubeIDs.Add(new YoutTubeControlElement("-uuHt8P9Op0", "Erst.- Neuinstallation"));
+                youTubeIDs.Add(new YouTubeControlElement("P_eVb_-UMQE", "Funktionen im Überblick"));
+                youTubeIDs.Add(new YouTubeControlElement("SB1G80dWijM", "Standard E-Mail Vorlagen"));
+                youTubeIDs.Add(new YouTubeControlElement("akg8O9KrLR4", "E-Mail Spalten anpassen"));
+                youTubeIDs.Add(new YouTubeControlElement("HWviEvgAGvU", "5 Fakten zur Lizenz"));
+                youTubeIDs.Add(new YouTubeControlElement("aBtheEqqf6k", "E-Mail Ordner verwalten"));
+                youTubeIDs.Add(new YouTubeControlElement("n8JmEn5po9E", "Oberfläche gestalten Teil 2"));
+                youTubeIDs.Add(new YouTubeControlElement("fEf77kVqkkU", "Oberfläche gestalten Teil 1"));
+                youTubeIDs.Add(new YouTubeControlElement("I57tV0Hrq0E", "Google Mail / Gmail Konto"));
+                youTubeIDs.Add(new YouTubeControlElement("e0XRqOjNlUM", "E-Mail Konto einbinden"));
+                youTubeIDs.Add(new YouTubeControlElement("-uuHt8P9Op0", "Erst.- Neuinstallation"));
             }
             else
             {
-                youTubeIDs.Add(new YoutTubeControlElement("P_eVb_-UMQE", "Functions at a glance"));
-                youTubeIDs.Add(new YoutTubeControlElement("SB1G80dWijM", "Standard email templates"));
-                youTubeIDs.Add(new YoutTubeControlElement("akg8O9KrLR4", "Customize email columns"));
-                youTubeIDs.Add(new YoutTubeControlElement("HWviEvgAGvU", "5 facts about the license"));
-                youTubeIDs.Add(new YoutTubeControlElement("aBtheEqqf6k", "Manage email folders"));
-                youTubeIDs.Add(new YoutTubeControlElement("n8JmEn5po9E", "MDesign surface part 2"));
-                youTubeIDs.Add(new YoutTubeControlElement("fEf77kVqkkU", "MDesign surface part 1"));
-                youTubeIDs.Add(new YoutTubeControlElement("I57tV0Hrq0E", "Google Mail / Gmail Konto"));
-                youTubeIDs.Add(new YoutTubeControlElement("e0XRqOjNlUM", "Integrate email account"));
-                youTubeIDs.Add(new YoutTubeControlElement("-uuHt8P9Op0", "First.- Reinstallation"));
+                youTubeIDs.Add(new YouTubeControlElement("P_eVb_-UMQE", "Functions at a glance"));
+                youTubeIDs.Add(new YouTubeControlElement("SB1G80dWijM", "Standard email templates"));
+                youTubeIDs.Add(new YouTubeControlElement("akg8O9KrLR4", "Customize email columns"));
+                youTubeIDs.Add(new YouTubeControlElement("HWviEvgAGvU", "5 facts about the license"));
+                youTubeIDs.Add(new YouTubeControlElement("aBtheEqqf6k", "Manage email folders"));
+                youTubeIDs.Add(new YouTubeControlElement("n8JmEn5po9E", "MDesign surface part 2"));
+                youTubeIDs.Add(new YouTubeControlElement("fEf77kVqkkU", "MDesign surface part 1"));
+                youTubeIDs.Add(new YouTubeControlElement("I57tV0Hrq0E", "Google Mail / Gmail Konto"));
+                youTubeIDs.Add(new YouTubeControlElement("e0XRqOjNlUM", "Integrate email account"));
+                youTubeIDs.Add(new YouTubeControlElement("-uuHt8P9Op0", "First.- Reinstallation"));
             }
 
             return youTubeIDs;
