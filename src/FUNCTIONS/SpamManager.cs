@@ -341,19 +341,19 @@ namespace DorsaVio.Functions
                 if (listName == ListName.BlackList) { localList = __blackList; }
                 if (localList != null)
                 {
-                    string whiteListString = "";
+                    string listString = "";
                     foreach (SpamManagerListElement spamManagerListElement in localList)
                     {
                         if (spamManagerListElement.__eMail != null && !string.IsNullOrEmpty(spamManagerListElement.__eMail) && Validation._isValidEmail(spamManagerListElement.__eMail))
                         {
-                            whiteListString += spamManagerListElement.__eMail + "|";
-                            whiteListString += Format._replaceIsNullOrEmpty(spamManagerListElement.__name, "") + "|";
-                            whiteListString += Format._replaceIsNullOrEmpty(spamManagerListElement.__description, "");
-                            whiteListString += Environment.NewLine;
+                            listString += spamManagerListElement.__eMail + "|";
+                            listString += Format._replaceIsNullOrEmpty(spamManagerListElement.__name, "") + "|";
+                            listString += Format._replaceIsNullOrEmpty(spamManagerListElement.__description, "");
+                            listString += Environment.NewLine;
                         }
                     }
                     IO._deleteFile(System.IO.Path.Combine(RunTime.__applicationEMailPath + "\\" + Crypt._enCryptString(listName.ToString(), "JalsaVelMAIL") + ".dat"));
-                    _saveList = IO._createTextFile(System.IO.Path.Combine(RunTime.__applicationEMailPath + "\\" + Convert.ToBase64String(Encoding.UTF8.GetBytes(listName.ToString())) + ".dat"), whiteListString);
+                    _saveList = IO._createTextFile(System.IO.Path.Combine(RunTime.__applicationEMailPath + "\\" + Convert.ToBase64String(Encoding.UTF8.GetBytes(listName.ToString())) + ".dat"), listString);
                 }
             }
             catch (System.Exception ex)
@@ -379,7 +379,7 @@ namespace DorsaVio.Functions
         /// </summary>
         public bool _loadBlackListSettings()
         {
-            bool _loadDefaultMessageCount = false;
+            bool _loadBlackListSettings = false;
             try
             {
                 // default
@@ -461,7 +461,7 @@ namespace DorsaVio.Functions
                                                 __showImages = Format._convertToBool(line.Split('=')[1].Trim());
                                                 break;
                                         }
-                                        _loadDefaultMessageCount = true;
+                                        _loadBlackListSettings = true;
                                     }
                                 }
                             }
@@ -473,7 +473,7 @@ namespace DorsaVio.Functions
             {
                 ErrorHandling._writeToLogFile("SpamManager", "_loadBlackListSettings", ex);
             }
-            return _loadDefaultMessageCount;
+            return _loadBlackListSettings;
         }
 
         /// <summary>
