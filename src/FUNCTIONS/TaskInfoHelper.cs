@@ -126,11 +126,11 @@ namespace DorsaVio.Functions
                     {
                         
                         maxMessagesCount++;
-                        int endPosStart = fileStream.IndexOf("<tr><td>");
-                        int endPosRemove = fileStream.IndexOf("</td></tr>") + 10;
-                        if (endPosRemove > endPosStart)
+                        int messageStart = fileStream.IndexOf("<tr><td>");
+                        int messageEnd = fileStream.IndexOf("</td></tr>") + 10;
+                        if (messageEnd > messageStart)
                         {
-                            string partToAdd = fileStream.Substring(endPosStart, endPosRemove - endPosStart);
+                            string partToAdd = fileStream.Substring(messageStart, messageEnd - messageStart);
                             fileStream = fileStream.Replace(partToAdd, "");
                             newTaskInformationHtml = newTaskInformationHtml.Replace("<!--END-->", partToAdd + "<!--END-->");
                             moreMessages = ((fileStream.IndexOf("<tr><td>") > 0) && (fileStream.IndexOf("</td></tr>") > 0));
