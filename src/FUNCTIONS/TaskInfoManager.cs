@@ -14,7 +14,7 @@ namespace DorsaVio.Functions
 
         public MessageType __messageType;
 
-        public DateTime __creationDatetTime { get; set; }
+        public DateTime __creationDateTime { get; set; }
 
         public string __Title { get; set; }
 
@@ -85,7 +85,7 @@ namespace DorsaVio.Functions
                                 {
                                     TaskInfoMessage taskInfoMessage = new TaskInfoMessage
                                     {
-                                        __creationDatetTime = DateTimes._getFormatDateTime(arrayMessage.Split('|')[0]),
+                                        __creationDateTime = DateTimes._getFormatDateTime(arrayMessage.Split('|')[0]),
                                         __Message = arrayMessage.Split('|')[2],
                                         __Title = arrayMessage.Split('|')[1],
                                         __messageType = TaskInfoMessage.MessageType.Information //as default
