@@ -1492,12 +1492,12 @@ namespace DorsaVio.Functions
                 //spammanagerkienabledcolor
                 _fileContent += "spammanagerkienabledcolor=" + Format._replaceIsNullOrEmpty(__spamManagerKIEnabledColor, "") + Environment.NewLine;
 
-                _fileContent += "spammanagerkienabled=" + Format._replaceIsNullOrEmpty((object)__spamManagerKIEnabled, "") + Environment.NewLine;
-                _fileContent += "spammanagerkienabledautomovetospamfolder=" + Format._replaceIsNullOrEmpty((object)__spamManagerKIEnabledAutoMoveToSPAMFolder, "") + Environment.NewLine;
-                _fileContent += "spammanagerkienabledautomovetotrashfolder=" + Format._replaceIsNullOrEmpty((object)__spamManagerKIEnabledAutoMoveToTrashFolder, "") + Environment.NewLine;
-                _fileContent += "spammanagerkienableddialog=" + Format._replaceIsNullOrEmpty((object)__spamManagerKIEnabledDialog, "") + Environment.NewLine;
-                _fileContent += "markemailunseen=" + Format._replaceIsNullOrEmpty((object)__markEMailUnseen, "") + Environment.NewLine;
-                _fileContent += "enableemailpreview=" + Format._replaceIsNullOrEmpty((object)__enableEMailPreview, "") + Environment.NewLine;
+                _fileContent += "spammanagerkienabled=" + Format._replaceIsNullOrEmpty(__spamManagerKIEnabled, "") + Environment.NewLine;
+                _fileContent += "spammanagerkienabledautomovetospamfolder=" + Format._replaceIsNullOrEmpty(__spamManagerKIEnabledAutoMoveToSPAMFolder, "") + Environment.NewLine;
+                _fileContent += "spammanagerkienabledautomovetotrashfolder=" + Format._replaceIsNullOrEmpty(__spamManagerKIEnabledAutoMoveToTrashFolder, "") + Environment.NewLine;
+                _fileContent += "spammanagerkienableddialog=" + Format._replaceIsNullOrEmpty(__spamManagerKIEnabledDialog, "") + Environment.NewLine;
+                _fileContent += "markemailunseen=" + Format._replaceIsNullOrEmpty(__markEMailUnseen, "") + Environment.NewLine;
+                _fileContent += "enableemailpreview=" + Format._replaceIsNullOrEmpty(__enableEMailPreview, "") + Environment.NewLine;
 
                 //selectedwindowsfonts
                 _fileContent += "selectedwindowsfonts=" + Format._replaceIsNullOrEmpty(__selectedWindowsFonts, "") + Environment.NewLine;
@@ -1628,7 +1628,7 @@ namespace DorsaVio.Functions
 
                 _fileContent += "signatureemailanswer=" + Format._replaceIsNullOrEmpty(__signatureEMailAnswer, "") + Environment.NewLine;
 
-                _fileContent += "language=" + Format._replaceIsNullOrEmpty((object)__language, "") + Environment.NewLine;
+                _fileContent += "language=" + Format._replaceIsNullOrEmpty(__language, "") + Environment.NewLine;
 
                 _fileContent += "updatecheckonstart=" + Format._convertBoolToYesNo(__upDateCheckOnStart, "1", "0") + Environment.NewLine;
 
