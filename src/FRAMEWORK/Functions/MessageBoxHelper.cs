@@ -200,7 +200,7 @@ namespace DorsaVio.Functions
         }
 
         public static DialogResult _showMessageBoxWebSite(MessageBoxType messageBoxType, string title, string message,
-            bool showOK = true, bool showCancel = false, string buttonOkText = null, string buttonCancelText = null, string webbSiteURL = "about:blank")
+            bool showOK = true, bool showCancel = false, string buttonOkText = null, string buttonCancelText = null, string webSiteURL = "about:blank")
         {
             DialogResult dialogResult = DialogResult.Cancel;
             try
@@ -218,7 +218,7 @@ namespace DorsaVio.Functions
                         __buttonCancelText = RunTime._languageManager._getText(buttonCancelText, true),
                         __buttonOkText = RunTime._languageManager._getText(buttonOkText, true),
                         __showOK = showOK,
-                        __webSiteURL = webbSiteURL,
+                        __webSiteURL = webSiteURL,
                         WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen,
                         Icon = null,
                         ShowInTaskbar = true,
