@@ -142,7 +142,7 @@ namespace DorsaVio.Functions
             return IO._existFile(filePath);
         }
 
-        public static byte[] _bitMapImageToBase64(BitmapImage bitmapImage, string fileExtension)
+        public static byte[] _bitmapImageToByteArray(BitmapImage bitmapImage, string fileExtension)
         {
             if (bitmapImage == null || string.IsNullOrEmpty(fileExtension))
             {
