@@ -445,14 +445,14 @@ namespace DorsaVio.Functions
             }
         }
 
-        public static System.Drawing.Size _getImageSize(string filePah)
+        public static System.Drawing.Size _getImageSize(string filePath)
         {
             System.Drawing.Size result = new System.Drawing.Size(0, 0);
             try
             {
-                if (IO._existFile(filePah))
+                if (IO._existFile(filePath))
                 {
-                    Image image = _imageFromFile(filePah);
+                    Image image = _imageFromFile(filePath);
                     result = new System.Drawing.Size(image.Width, image.Height);
                     image.Dispose();
                 }
@@ -464,14 +464,14 @@ namespace DorsaVio.Functions
             return result;
         }
 
-        public static int _getImageWidth(string filePah)
+        public static int _getImageWidth(string filePath)
         {
             int result = 0;
             try
             {
-                if (IO._existFile(filePah))
+                if (IO._existFile(filePath))
                 {
-                    Image image = _imageFromFile(filePah);
+                    Image image = _imageFromFile(filePath);
                     result = image.Width;
                     image.Dispose();
                 }
@@ -483,14 +483,14 @@ namespace DorsaVio.Functions
             return result;
         }
 
-        public static int _getImageHeight(string filePah)
+        public static int _getImageHeight(string filePath)
         {
             int result = 0;
             try
             {
-                if (IO._existFile(filePah))
+                if (IO._existFile(filePath))
                 {
-                    Image image = _imageFromFile(filePah);
+                    Image image = _imageFromFile(filePath);
                     result = image.Height;
                     image.Dispose();
                 }
@@ -502,7 +502,7 @@ namespace DorsaVio.Functions
             return result;
         }
 
-        public static BitmapImage _bitmapImageFromFile(string imageFilePath, bool reduceMaxWith = false, int maxWidth = 240)
+        public static BitmapImage _bitmapImageFromFile(string imageFilePath, bool reduceMaxWidth = false, int maxWidth = 240)
         {
             BitmapImage bitmapImage = null;
             try
@@ -513,7 +513,7 @@ namespace DorsaVio.Functions
                     image.BeginInit();
                     image.CacheOption = BitmapCacheOption.OnLoad;
                     image.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-                    if (reduceMaxWith)
+                    if (reduceMaxWidth)
                     {
                         image.DecodePixelWidth = maxWidth;
                     }
