@@ -142,16 +142,16 @@ namespace DorsaVio.Functions
         /// <summary>
         /// loads all eml files below the given folder created within the given period
         /// </summary>
-        public static List<EMailGridObject> _loadLocalEMails(string eMailFilePath, ProgressBarDialog progressBar, DateTime startDate, DateTime endDate, bool isOfflineFolder, bool loadEMailText = false)
+        public static List<EMailGridObject> _loadLocalEMails(string eMailFolderPath, ProgressBarDialog progressBar, DateTime startDate, DateTime endDate, bool isOfflineFolder, bool loadEMailText = false)
         {
             List<EMailGridObject> eMailItemSourceList = new List<EMailGridObject>();
             int progressBarStepInc = 0;
             int progressBarValue = 0;
             try
             {
-                if (!string.IsNullOrEmpty(eMailFilePath) && Directory.Exists(eMailFilePath))
+                if (!string.IsNullOrEmpty(eMailFolderPath) && Directory.Exists(eMailFolderPath))
                 {
-                    DirectoryInfo directoryInfo = new DirectoryInfo(eMailFilePath);
+                    DirectoryInfo directoryInfo = new DirectoryInfo(eMailFolderPath);
                     FileInfo[] eMailFiles = directoryInfo.GetFiles("*.eml", SearchOption.AllDirectories);
                     if (eMailFiles != null && eMailFiles.Length > 0)
                     {
@@ -1023,11 +1023,11 @@ namespace DorsaVio.Functions
         /// <summary>
         /// gets E-Mails
         /// </summary>
-        public static FileInfo[] _getLocalEMails(string eMailFilePath, int hideEMailsOlderThanMonths)
+        public static FileInfo[] _getLocalEMails(string eMailFolderPath, int hideEMailsOlderThanMonths)
         {
             try
             {
-                DirectoryInfo directoryInfo = new DirectoryInfo(eMailFilePath);
+                DirectoryInfo directoryInfo = new DirectoryInfo(eMailFolderPath);
                 FileInfo[] eMailFiles = directoryInfo.GetFiles("*.eml", SearchOption.TopDirectoryOnly);
                 if (eMailFiles != null && eMailFiles.Length > 0)
                 {
