@@ -257,21 +257,21 @@ namespace DorsaVio.Functions
                     IMail eMail = builder.CreateFromEml(File.ReadAllBytes(eMailFilePath));
                     if (eMail != null && eMail.Attachments != null && eMail.Attachments.Count > 0)
                     {
-                        string eMailAttachemntPath = Path.GetDirectoryName(eMailFilePath);
+                        string eMailAttachmentPath = Path.GetDirectoryName(eMailFilePath);
 
-                        foreach (Limilabs.Mail.MIME.MimeData eMalAttachment in eMail.Attachments)
+                        foreach (Limilabs.Mail.MIME.MimeData eMailAttachment in eMail.Attachments)
                         {
-                            if (!string.IsNullOrEmpty(eMalAttachment.SafeFileName) && !eMalAttachment.SafeFileName.EndsWith(".dat"))
+                            if (!string.IsNullOrEmpty(eMailAttachment.SafeFileName) && !eMailAttachment.SafeFileName.EndsWith(".dat"))
                             {
                                 // bei bekommen des Attachments muss die MessageID verwendet werden suche eMail.MessageID
-                                eMailAttachemntPath = Path.Combine(Path.GetDirectoryName(eMailFilePath), "__" + Format._removeInvalidChars(eMail.MessageID, Path.GetInvalidFileNameChars()) + "\\" + eMalAttachment.SafeFileName);
-                                eMailAttachemntPath = eMailAttachemntPath.Replace("/", "\\").Replace("\\\\", "\\");
-                                IO._createFolder(Path.GetDirectoryName(eMailAttachemntPath), true);
-                                if (!IO._existFile(eMailAttachemntPath))
+                                eMailAttachmentPath = Path.Combine(Path.GetDirectoryName(eMailFilePath), "__" + Format._removeInvalidChars(eMail.MessageID, Path.GetInvalidFileNameChars()) + "\\" + eMailAttachment.SafeFileName);
+                                eMailAttachmentPath = eMailAttachmentPath.Replace("/", "\\").Replace("\\\\", "\\");
+                                IO._createFolder(Path.GetDirectoryName(eMailAttachmentPath), true);
+                                if (!IO._existFile(eMailAttachmentPath))
                                 {
-                                    eMalAttachment.Save(eMailAttachemntPath);
+                                    eMailAttachment.Save(eMailAttachmentPath);
                                 }
-                                attachments.Add(eMailAttachemntPath);
+                                attachments.Add(eMailAttachmentPath);
                             }
                         }
                     }
@@ -693,14 +693,14 @@ namespace DorsaVio.Functions
 
                     string eMailFilePath = string.Empty;
                     string groupFilePath = "";
-                    int processesMailCount = 0;
+                    int processedMailCount = 0;
 
                     foreach (string filePath in eMailFilePaths)
                     {
-                        processesMailCount++;
+                        processedMailCount++;
                         if (progressbarDialog != null)
                         {
-                            progressbarDialog._setProgressBarValue(null, "!!" + processedMail + " " + processesMailCount.ToString() + " / " + eMailFilePaths.Count.ToString(), ((processesMailCount * 100) / eMailFilePaths.Count));
+                            progressbarDialog._setProgressBarValue(null, "!!" + processedMail + " " + processedMailCount.ToString() + " / " + eMailFilePaths.Count.ToString(), ((processedMailCount * 100) / eMailFilePaths.Count));
                         }
 
                         if (!string.IsNullOrEmpty(filePath))
@@ -919,14 +919,14 @@ namespace DorsaVio.Functions
                 TaskHelper.Tasks task = TaskHelper.Tasks.MarkAsRead;
                 string eMailFilePath = string.Empty;
                 string groupFilePath = "";
-                int processesMailCount = 0;
+                int processedMailCount = 0;
 
                 foreach(string filePath in eMailFilePaths)
                 {
                     if (progressbarDialog != null)
                     {
-                        processesMailCount++;
-                        progressbarDialog._setProgressBarValue(null, "!!" + processedMail + " " + processesMailCount.ToString() + " / " + eMailFilePaths.Count.ToString(), ((processesMailCount * 100) / eMailFilePaths.Count));
+                        processedMailCount++;
+                        progressbarDialog._setProgressBarValue(null, "!!" + processedMail + " " + processedMailCount.ToString() + " / " + eMailFilePaths.Count.ToString(), ((processedMailCount * 100) / eMailFilePaths.Count));
                     }
 
                     if (!string.IsNullOrEmpty(filePath))

@@ -71,15 +71,15 @@ namespace DorsaVio.Functions
             {
                 return new Image[0];
             }
-            int framCount = image.GetFrameCount(FrameDimension.Time);
-            var images = new Image[framCount];
-            for (int i = 0; i < framCount; i++)
+            int frameCount = image.GetFrameCount(FrameDimension.Time);
+            var images = new Image[frameCount];
+            for (int i = 0; i < frameCount; i++)
             {
                 image.SelectActiveFrame(FrameDimension.Time, i);
                 images[i] = (Image)image.Clone();
                 if (progressBarDialog != null)
                 {
-                    int percent = (i * 100) / framCount;
+                    int percent = (i * 100) / frameCount;
                     progressBarDialog._setProgressBarValue(null, null, percent);
                 }
             }
@@ -284,9 +284,9 @@ namespace DorsaVio.Functions
                 if (img == null) return;
                 ImageCodecInfo[] info = ImageCodecInfo.GetImageEncoders();
                 ImageCodecInfo encoder = null;
-                var origionalWidth = img.Width;
-                var origionalHeight = img.Height;
-                if (origionalWidth < origionalHeight)
+                var originalWidth = img.Width;
+                var originalHeight = img.Height;
+                if (originalWidth < originalHeight)
                 {
                     int buff = newWidth;
                     newWidth = newHeight;
@@ -295,14 +295,14 @@ namespace DorsaVio.Functions
                 float nPercent = 0;
                 float nPercentW = 0;
                 float nPercentH = 0;
-                nPercentW = ((float)newWidth / (float)origionalWidth);
-                nPercentH = ((float)newHeight / (float)origionalHeight);
+                nPercentW = ((float)newWidth / (float)originalWidth);
+                nPercentH = ((float)newHeight / (float)originalHeight);
                 if (nPercentH < nPercentW)
                     nPercent = nPercentH;
                 else
                     nPercent = nPercentW;
-                int destWidth = (int)(origionalWidth * nPercent);
-                int destHeight = (int)(origionalHeight * nPercent);
+                int destWidth = (int)(originalWidth * nPercent);
+                int destHeight = (int)(originalHeight * nPercent);
                 Bitmap destin = new Bitmap(newWidth, newHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 destin.SetResolution(resolution, resolution);
                 Graphics graph = Graphics.FromImage(destin);
@@ -339,7 +339,7 @@ namespace DorsaVio.Functions
                         encoder = t;
                     }
                 }
-                graph.DrawImage(img, new System.Drawing.Rectangle(0, 0, destWidth, destHeight), new System.Drawing.Rectangle(0, 0, origionalWidth, origionalHeight), GraphicsUnit.Pixel);
+                graph.DrawImage(img, new System.Drawing.Rectangle(0, 0, destWidth, destHeight), new System.Drawing.Rectangle(0, 0, originalWidth, originalHeight), GraphicsUnit.Pixel);
                 graph.Dispose();
                 img.Dispose();
                 destin.Save(filePath, encoder, encoderParameters);
@@ -405,18 +405,18 @@ namespace DorsaVio.Functions
             {
                 Image image = _imageFromFile(filePath);
                 if (image == null) return;
-                int origionalWidth = image.Width;
-                int origionalHeight = image.Height;
+                int originalWidth = image.Width;
+                int originalHeight = image.Height;
                 int sourceX = 0;
                 int sourceY = 0;
                 int destX = 0;
                 int destY = 0;
                 float nPercentW = 0;
                 float nPercentH = 0;
-                nPercentW = ((float)newWidth / (float)origionalWidth);
-                nPercentH = ((float)newHeight / (float)origionalHeight);
-                int destWidth = (int)(origionalWidth * nPercentW);
-                int destHeight = (int)(origionalHeight * nPercentH);
+                nPercentW = ((float)newWidth / (float)originalWidth);
+                nPercentH = ((float)newHeight / (float)originalHeight);
+                int destWidth = (int)(originalWidth * nPercentW);
+                int destHeight = (int)(originalHeight * nPercentH);
                 Bitmap bmp = new Bitmap(newWidth, newHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 bmp.SetResolution(image.HorizontalResolution, image.VerticalResolution);
                 Graphics graph = Graphics.FromImage(bmp);
@@ -424,7 +424,7 @@ namespace DorsaVio.Functions
                 graph.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 graph.DrawImage(image,
                                 new System.Drawing.Rectangle(destX, destY, destWidth, destHeight),
-                                new System.Drawing.Rectangle(sourceX, sourceY, origionalWidth, origionalHeight),
+                                new System.Drawing.Rectangle(sourceX, sourceY, originalWidth, originalHeight),
                                 GraphicsUnit.Pixel);
                 graph.Dispose();
                 image.Dispose();
@@ -611,15 +611,15 @@ namespace DorsaVio.Functions
                             }
                             if (result == null)
                             {
-                                string gifTemFile = Path.Combine(RunTime.__applicationTempPath, Guid.NewGuid().ToString() + ".gif");
-                                IO._copyFile(imageFilePath, gifTemFile, true);
-                                if (IO._existFile(gifTemFile))
+                                string gifTempFile = Path.Combine(RunTime.__applicationTempPath, Guid.NewGuid().ToString() + ".gif");
+                                IO._copyFile(imageFilePath, gifTempFile, true);
+                                if (IO._existFile(gifTempFile))
                                 {
-                                    using (Image gifTemp = Image.FromFile(gifTemFile))
+                                    using (Image gifTemp = Image.FromFile(gifTempFile))
                                     {
                                         result = (Image)gifTemp.Clone();
                                     }
-                                    IO._deleteFiles(Path.GetDirectoryName(gifTemFile), SearchOption.TopDirectoryOnly, "*.gif");
+                                    IO._deleteFiles(Path.GetDirectoryName(gifTempFile), SearchOption.TopDirectoryOnly, "*.gif");
                                 }
                                 else
                                 {
