@@ -78,7 +78,7 @@ namespace DorsaVio.Tests
             Assert.Equal("1+1=2", card.__note);
             Assert.Equal("A=B", card.__alias);
 
-            var imported = new VisitCardManager()._loadVisiCarsdFromVCF(Path.Combine(folder, "kontakte.vcf"));
+            var imported = new VisitCardManager()._loadVisitCardsFromVCF(Path.Combine(folder, "kontakte.vcf"));
             Assert.Equal("/9j/4AAQ", imported[0].__imageImportStream);
             Assert.True(string.IsNullOrEmpty(imported[1].__imageImportStream));
             Directory.Delete(folder, true);

@@ -651,13 +651,13 @@ namespace DorsaVio.Functions
             return rVisiCard;
         }
 
-        public List<VisitCard> _loadVisiCarsdFromVCF(string filePath)
+        public List<VisitCard> _loadVisitCardsFromVCF(string filePath)
         {
             List<VisitCard> rVisitCards = null;
 
             try
             {
-                    IEnumerable<VCard> vCards = Deserializer.Deserialize(@filePath);
+                    IEnumerable<VCard> vCards = Deserializer.Deserialize(filePath);
                     if (vCards != null && vCards.Count() > 0)
                     {
                         rVisitCards = new List<VisitCard>();
@@ -691,7 +691,7 @@ namespace DorsaVio.Functions
             catch (Exception err)
             {
                 rVisitCards = null;
-                ErrorHandling._writeToLogFile("VisitCardManager", "_loadVCF", err);
+                ErrorHandling._writeToLogFile("VisitCardManager", "_loadVisitCardsFromVCF", err);
             }
             return rVisitCards;
         }
