@@ -79,11 +79,11 @@ namespace FRAMEWORK.Xaml
 
                     IO._createFolder(RunTime.__applicationPathImages, true);
 
-                    string __imageUrl = "https://img.youtube.com/vi/" + Uri.EscapeDataString(__id) + "/0.jpg";
-                    string __imageFile = System.IO.Path.Combine(RunTime.__applicationPathImages, __id + ".png");
-                    if (_isInsideFolder(RunTime.__applicationPathImages, __imageFile))
+                    string imageUrl = "https://img.youtube.com/vi/" + Uri.EscapeDataString(__id) + "/0.jpg";
+                    string imageFile = System.IO.Path.Combine(RunTime.__applicationPathImages, __id + ".png");
+                    if (_isInsideFolder(RunTime.__applicationPathImages, imageFile))
                     {
-                        ImageYouTube.ImageSource = ImageFunctions._bitmapImageFromUrl(__imageUrl, __imageFile);
+                        ImageYouTube.ImageSource = ImageFunctions._bitmapImageFromUrl(imageUrl, imageFile);
                     }
                 }
             }
