@@ -19,7 +19,7 @@ namespace CYDANO.XAML
         {
             get
             {
-                string alphafloat = string.Format("{0:0.#}", new decimal(100) * Convert.ToDecimal(__selectedMediaColor.A) / new decimal(255) / new decimal(100)).Replace(",", ".");
+                string alphafloat = string.Format("{0:0.#}", 100m * Convert.ToDecimal(__selectedMediaColor.A) / 255m / 100m).Replace(",", ".");
                 return "rgba(" + __selectedMediaColor.R.ToString() + "," + __selectedMediaColor.G.ToString() + "," + __selectedMediaColor.B.ToString() + ", " + alphafloat + ")";
             }
         }
