@@ -21,9 +21,9 @@ namespace DorsaVio.Functions
                     }
                     if (removeSpecialChar)
                     {
-                        char[] invalidfileChars = Path.GetInvalidFileNameChars();
-                        title = Format._removeInvalidChars(title, invalidfileChars).Replace("|", ")");
-                        message = Format._removeInvalidChars(message, invalidfileChars).Replace("|", ")");
+                        char[] invalidFileChars = Path.GetInvalidFileNameChars();
+                        title = Format._removeInvalidChars(title, invalidFileChars).Replace("|", ")");
+                        message = Format._removeInvalidChars(message, invalidFileChars).Replace("|", ")");
                     }
 
                     string infoMessageFilePath = Path.Combine(RunTime.__applicationEMailPath, "taskinfomessage.ifo");
@@ -94,11 +94,11 @@ namespace DorsaVio.Functions
                             {
                                 style = "style=\"color:orange;\"";
                             }
-                            string neuText = "<tr><td><h2>" + DateTimes._getFormatDateTime() + "</h2><h1>" + title + "</h1><span " + style + ">" + WebUtility.HtmlEncode(message) + "</span></td></tr>";
+                            string newText = "<tr><td><h2>" + DateTimes._getFormatDateTime() + "</h2><h1>" + title + "</h1><span " + style + ">" + WebUtility.HtmlEncode(message) + "</span></td></tr>";
                             taskInformationStream = _removeOldMessages(taskInformationStream);
-                            if (taskInformationStream.IndexOf(neuText, StringComparison.InvariantCultureIgnoreCase) < 0)
+                            if (taskInformationStream.IndexOf(newText, StringComparison.InvariantCultureIgnoreCase) < 0)
                             {
-                                taskInformationStream = taskInformationStream.Replace("<!--START-->", "<!--START-->" + neuText);
+                                taskInformationStream = taskInformationStream.Replace("<!--START-->", "<!--START-->" + newText);
                             }
                         }
                         result = IO._createTextFile(taskInformationFile, taskInformationStream);

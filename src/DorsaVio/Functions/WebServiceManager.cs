@@ -101,16 +101,16 @@ namespace DorsaVio.Functions
 
 
 
-        public EMailAccount _getEMailAccountData(string eMailAdress, string connectionType = "IMAP")
+        public EMailAccount _getEMailAccountData(string eMailAddress, string connectionType = "IMAP")
         {
             EMailAccount result = null;
 
             try
             {
-                if (Validation._isValidEmail(eMailAdress) && !string.IsNullOrEmpty(connectionType))
+                if (Validation._isValidEmail(eMailAddress) && !string.IsNullOrEmpty(connectionType))
                 {
-                    string eMailAdressBackDomain = ("@" + eMailAdress.Split('@')[1].Trim().ToLower());
-                    List<string> param = new List<string> { eMailAdressBackDomain, connectionType };
+                    string eMailAddressDomain = ("@" + eMailAddress.Split('@')[1].Trim().ToLower());
+                    List<string> param = new List<string> { eMailAddressDomain, connectionType };
                     string eMailAccountSettings = _getData("getemailaccountdata", param);
 
                     if (!string.IsNullOrEmpty(eMailAccountSettings) && eMailAccountSettings.IndexOf("|") > 0)

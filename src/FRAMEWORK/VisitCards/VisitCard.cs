@@ -70,10 +70,10 @@ namespace DorsaVio.Functions
             __imageName = null;
 
             __enableConnect = true;
-            __birtday = DateTime.MinValue;
+            __birthday = DateTime.MinValue;
         }
 
-        public DateTime __birtday { get; set; }
+        public DateTime __birthday { get; set; }
         public DateTime __creationDateTime { get; set; }
         public DateTime __lastChangeDateTime { get; set; }
         public bool __business { get; set; }
@@ -248,10 +248,10 @@ namespace DorsaVio.Functions
                     //Delete also all phisical Files in Group
                     if (rBoo == true)
                     {
-                        var filsesAll = Directory.GetFiles(groupsFolder, eMailAddress + ".vcd", SearchOption.AllDirectories);
-                        if (filsesAll != null && filsesAll.Length > 0)
+                        var filesAll = Directory.GetFiles(groupsFolder, eMailAddress + ".vcd", SearchOption.AllDirectories);
+                        if (filesAll != null && filesAll.Length > 0)
                         {
-                            foreach (var fi in filsesAll)
+                            foreach (var fi in filesAll)
                             {
                                 IO._deleteFile(fi);
                             }
@@ -396,7 +396,7 @@ namespace DorsaVio.Functions
 
                     dataStream += "Alias=" + Format._replaceIsNull(visitCard.__alias, "") + Environment.NewLine;
                     dataStream += "Connect=" + Format._convertBoolToYesNo(visitCard.__enableConnect, "true", "false") + Environment.NewLine;
-                    dataStream += "Birthday=" + visitCard.__birtday.ToShortDateString() + Environment.NewLine;
+                    dataStream += "Birthday=" + visitCard.__birthday.ToShortDateString() + Environment.NewLine;
 
                     dataStream += "Image=" + Environment.NewLine;
 
@@ -446,7 +446,7 @@ namespace DorsaVio.Functions
 
         public VisitCard _loadVCard(string eMailAddress, MailManager.VCardType vCardType)
         {
-            VisitCard rVisiCard = null;
+            VisitCard rVisitCard = null;
             try
             {
                 if (!string.IsNullOrEmpty(eMailAddress) && Validation._isValidEmail(eMailAddress))
@@ -477,14 +477,14 @@ namespace DorsaVio.Functions
                         {
                             FileInfo fi = new FileInfo(_folder);
 
-                            rVisiCard = new VisitCard();
+                            rVisitCard = new VisitCard();
                             if (fi != null)
                             {
-                                rVisiCard.__creationDateTime = fi.CreationTime;
-                                rVisiCard.__lastChangeDateTime = fi.LastWriteTime;
+                                rVisitCard.__creationDateTime = fi.CreationTime;
+                                rVisitCard.__lastChangeDateTime = fi.LastWriteTime;
                             }
-                            rVisiCard.__business = vCardType == MailManager.VCardType.Business;
-                            rVisiCard.__vCardType = vCardType;
+                            rVisitCard.__business = vCardType == MailManager.VCardType.Business;
+                            rVisitCard.__vCardType = vCardType;
 
                             string[] cDataLine = vCardStream.Split(Environment.NewLine.ToCharArray());
                             foreach (string cLine in cDataLine)
@@ -494,51 +494,51 @@ namespace DorsaVio.Functions
                                     switch (cLine.Split('=')[0].Trim().ToLower())
                                     {
                                         case "note":
-                                            rVisiCard.__note = cLine.Substring(cLine.IndexOf("=") + 1).Trim().Replace("#br#", Environment.NewLine);
+                                            rVisitCard.__note = cLine.Substring(cLine.IndexOf("=") + 1).Trim().Replace("#br#", Environment.NewLine);
                                             break;
                                         case "alias":
-                                            rVisiCard.__alias = cLine.Substring(cLine.IndexOf("=") + 1).Trim();
+                                            rVisitCard.__alias = cLine.Substring(cLine.IndexOf("=") + 1).Trim();
                                             break;
                                         case "city":
-                                            rVisiCard.__city = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__city = cLine.Split('=')[1].Trim();
                                             break;
                                         case "country":
-                                            rVisiCard.__country = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__country = cLine.Split('=')[1].Trim();
                                             break;
                                         case "emailaddress":
-                                            rVisiCard.__eMailAddress = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__eMailAddress = cLine.Split('=')[1].Trim();
                                             break;
                                         case "firstname":
-                                            rVisiCard.__firstName = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__firstName = cLine.Split('=')[1].Trim();
                                             break;
                                         case "lastname":
-                                            rVisiCard.__lastName = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__lastName = cLine.Split('=')[1].Trim();
                                             break;
                                         case "phoneprivate":
-                                            rVisiCard.__phonePrivate = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__phonePrivate = cLine.Split('=')[1].Trim();
                                             break;
                                         case "phonework":
-                                            rVisiCard.__phoneWork = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__phoneWork = cLine.Split('=')[1].Trim();
                                             break;
                                         case "streethousenumber":
-                                            rVisiCard.__streetHouseNumber = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__streetHouseNumber = cLine.Split('=')[1].Trim();
                                             break;
                                         case "zipcode":
-                                            rVisiCard.__zipCode = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__zipCode = cLine.Split('=')[1].Trim();
                                             break;
                                         case "image":
-                                            rVisiCard.__imageName = cLine.Split('=')[1].Trim();
+                                            rVisitCard.__imageName = cLine.Split('=')[1].Trim();
                                             break;
                                         case "connect":
                                             if (Validation._isBool(cLine.Split('=')[1].Trim()))
                                             {
-                                                rVisiCard.__enableConnect = Format._convertToBool(cLine.Split('=')[1].Trim());
+                                                rVisitCard.__enableConnect = Format._convertToBool(cLine.Split('=')[1].Trim());
                                             }
                                             break;
                                         case "birthday":
                                             if (Validation._isDateTime(cLine.Split('=')[1].Trim()))
                                             {
-                                                rVisiCard.__birtday = DateTimes._getFormatDate(cLine.Split('=')[1].Trim());
+                                                rVisitCard.__birthday = DateTimes._getFormatDate(cLine.Split('=')[1].Trim());
                                             }
                                             break;
                                         default:
@@ -552,15 +552,15 @@ namespace DorsaVio.Functions
             }
             catch (Exception err)
             {
-                rVisiCard = null;
+                rVisitCard = null;
                 ErrorHandling._writeToLogFile("VisitCardManager", "_loadVCard", err);
             }
-            return rVisiCard;
+            return rVisitCard;
         }
 
         public VisitCard _loadVCard(string vCardFilePath)
         {
-            VisitCard rVisiCard = null;
+            VisitCard rVisitCard = null;
             try
             {
                 if (!string.IsNullOrEmpty(vCardFilePath) && IO._existFile(vCardFilePath))
@@ -571,14 +571,14 @@ namespace DorsaVio.Functions
                     {
                         FileInfo fi = new FileInfo(vCardFilePath);
 
-                        rVisiCard = new VisitCard();
+                        rVisitCard = new VisitCard();
                         if (fi != null)
                         {
-                            rVisiCard.__creationDateTime = fi.CreationTime;
-                            rVisiCard.__lastChangeDateTime = fi.LastWriteTime;
+                            rVisitCard.__creationDateTime = fi.CreationTime;
+                            rVisitCard.__lastChangeDateTime = fi.LastWriteTime;
                         }
-                        rVisiCard.__business = false;
-                        rVisiCard.__vCardType = MailManager.VCardType.Private;
+                        rVisitCard.__business = false;
+                        rVisitCard.__vCardType = MailManager.VCardType.Private;
 
                         string[] cDataLine = vCardStream.Split(Environment.NewLine.ToCharArray());
                         foreach (string cLine in cDataLine)
@@ -588,51 +588,51 @@ namespace DorsaVio.Functions
                                 switch (cLine.Split('=')[0].Trim().ToLower())
                                 {
                                     case "note":
-                                        rVisiCard.__note = cLine.Substring(cLine.IndexOf("=") + 1).Trim().Replace("#br#", Environment.NewLine);
+                                        rVisitCard.__note = cLine.Substring(cLine.IndexOf("=") + 1).Trim().Replace("#br#", Environment.NewLine);
                                         break;
                                     case "alias":
-                                        rVisiCard.__alias = cLine.Substring(cLine.IndexOf("=") + 1).Trim();
+                                        rVisitCard.__alias = cLine.Substring(cLine.IndexOf("=") + 1).Trim();
                                         break;
                                     case "city":
-                                        rVisiCard.__city = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__city = cLine.Split('=')[1].Trim();
                                         break;
                                     case "country":
-                                        rVisiCard.__country = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__country = cLine.Split('=')[1].Trim();
                                         break;
                                     case "emailaddress":
-                                        rVisiCard.__eMailAddress = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__eMailAddress = cLine.Split('=')[1].Trim();
                                         break;
                                     case "firstname":
-                                        rVisiCard.__firstName = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__firstName = cLine.Split('=')[1].Trim();
                                         break;
                                     case "lastname":
-                                        rVisiCard.__lastName = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__lastName = cLine.Split('=')[1].Trim();
                                         break;
                                     case "phoneprivate":
-                                        rVisiCard.__phonePrivate = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__phonePrivate = cLine.Split('=')[1].Trim();
                                         break;
                                     case "phonework":
-                                        rVisiCard.__phoneWork = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__phoneWork = cLine.Split('=')[1].Trim();
                                         break;
                                     case "streethousenumber":
-                                        rVisiCard.__streetHouseNumber = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__streetHouseNumber = cLine.Split('=')[1].Trim();
                                         break;
                                     case "zipcode":
-                                        rVisiCard.__zipCode = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__zipCode = cLine.Split('=')[1].Trim();
                                         break;
                                     case "image":
-                                        rVisiCard.__imageName = cLine.Split('=')[1].Trim();
+                                        rVisitCard.__imageName = cLine.Split('=')[1].Trim();
                                         break;
                                     case "connect":
                                         if (Validation._isBool(cLine.Split('=')[1].Trim()))
                                         {
-                                            rVisiCard.__enableConnect = Format._convertToBool(cLine.Split('=')[1].Trim());
+                                            rVisitCard.__enableConnect = Format._convertToBool(cLine.Split('=')[1].Trim());
                                         }
                                         break;
                                     case "birthday":
                                         if (Validation._isDateTime(cLine.Split('=')[1].Trim()))
                                         {
-                                            rVisiCard.__birtday = DateTimes._getFormatDate(cLine.Split('=')[1].Trim());
+                                            rVisitCard.__birthday = DateTimes._getFormatDate(cLine.Split('=')[1].Trim());
                                         }
                                         break;
                                     default:
@@ -645,10 +645,10 @@ namespace DorsaVio.Functions
             }
             catch (Exception err)
             {
-                rVisiCard = null;
+                rVisitCard = null;
                 ErrorHandling._writeToLogFile("VisitCardManager", "_loadVCard", err);
             }
-            return rVisiCard;
+            return rVisitCard;
         }
 
         public List<VisitCard> _loadVisitCardsFromVCF(string filePath)
@@ -681,7 +681,7 @@ namespace DorsaVio.Functions
                             oneVisitCard.__vCardType = MailManager.VCardType.Private;
                             oneVisitCard.__zipCode = vCard.Addresses?.FirstOrDefault()?.PostalCode ?? "";
                             oneVisitCard.__eMailAddress = vCard.Emails?.FirstOrDefault()?.EmailAddress ?? "";
-                            oneVisitCard.__birtday = vCard.BirthDay ?? DateTime.MinValue;
+                            oneVisitCard.__birthday = vCard.BirthDay ?? DateTime.MinValue;
                             oneVisitCard.__imageImportStream = _getVCFPhotoStream(vCard.Photo?.Contents, filePath, rVisitCards.Count);
 
                             rVisitCards.Add(oneVisitCard);
@@ -745,13 +745,13 @@ namespace DorsaVio.Functions
 
                     if (filepathContent != null && filepathContent.Length > 0)
                     {
-                        foreach (var fileVisi in filepathContent)
+                        foreach (var visitCardFile in filepathContent)
                         {
-                            var oneVisi = _loadVCard(Path.GetFileNameWithoutExtension(fileVisi), MailManager.VCardType.Private);
-                            if (oneVisi == null) oneVisi = _loadVCard(Path.GetFileNameWithoutExtension(fileVisi), MailManager.VCardType.Business);
-                            if (oneVisi != null)
+                            var oneVisitCard = _loadVCard(Path.GetFileNameWithoutExtension(visitCardFile), MailManager.VCardType.Private);
+                            if (oneVisitCard == null) oneVisitCard = _loadVCard(Path.GetFileNameWithoutExtension(visitCardFile), MailManager.VCardType.Business);
+                            if (oneVisitCard != null)
                             {
-                                rVisitCards.Add(oneVisi);
+                                rVisitCards.Add(oneVisitCard);
                             }
                         }
                     }
@@ -781,12 +781,12 @@ namespace DorsaVio.Functions
 
                     if (filepathContent != null && filepathContent.Length > 0)
                     {
-                        foreach (var fileVisi in filepathContent)
+                        foreach (var visitCardFile in filepathContent)
                         {
-                            var oneVisi = _loadVCard(Path.GetFileNameWithoutExtension(fileVisi), MailManager.VCardType.Private);
-                            if (oneVisi != null)
+                            var oneVisitCard = _loadVCard(Path.GetFileNameWithoutExtension(visitCardFile), MailManager.VCardType.Private);
+                            if (oneVisitCard != null)
                             {
-                                rVisitCards.Add(oneVisi);
+                                rVisitCards.Add(oneVisitCard);
                             }
                         }
                     }
@@ -801,13 +801,13 @@ namespace DorsaVio.Functions
 
                     if (filepathContent != null && filepathContent.Length > 0)
                     {
-                        foreach (var fileVisi in filepathContent)
+                        foreach (var visitCardFile in filepathContent)
                         {
-                            var oneVisi = _loadVCard(Path.GetFileNameWithoutExtension(fileVisi), MailManager.VCardType.Business);
-                            if (oneVisi != null)
+                            var oneVisitCard = _loadVCard(Path.GetFileNameWithoutExtension(visitCardFile), MailManager.VCardType.Business);
+                            if (oneVisitCard != null)
                             {
-                                oneVisi.__business = true;
-                                rVisitCards.Add(oneVisi);
+                                oneVisitCard.__business = true;
+                                rVisitCards.Add(oneVisitCard);
                             }
                         }
                     }
