@@ -321,7 +321,7 @@ namespace DorsaVio.Functions
             string dotControlName = null;
             string controlValue = null;
             string controlValue2 = null;
-            System.Windows.Forms.Control controllExsites = null;
+            System.Windows.Forms.Control targetControl = null;
             System.Windows.Forms.ToolStripItem toolStripItem = null;
 
             try
@@ -353,28 +353,28 @@ namespace DorsaVio.Functions
                                             controlValue = element.Split('=')[1].Trim();
                                             controlValue2 = dotControlName.Split('.')[2].Trim();
                                             dotControlName = dotControlName.Split('.')[1].Trim();
-                                            controllExsites = null;
+                                            targetControl = null;
                                             if (control.Controls.Find(dotControlName, true).Length > 0) {
-                                                controllExsites = control.Controls.Find(dotControlName, true)[0];
+                                                targetControl = control.Controls.Find(dotControlName, true)[0];
                                             }
                                         }
                                         else {
                                             controlValue = element.Split('=')[1].Trim();
                                             controlValue2 = dotControlName.Split('.')[1].Trim();
                                             dotControlName = dotControlName.Split('.')[0].Trim();
-                                            controllExsites = control;
+                                            targetControl = control;
                                         }
 
 
                                         // dispose
                                         try
                                         {
-                                            if (controllExsites != null && string.IsNullOrEmpty(controlValue2) == false) {
+                                            if (targetControl != null && string.IsNullOrEmpty(controlValue2) == false) {
                                                 if (controlValue2 == "BackgroundImage") {
-                                                    controllExsites.BackgroundImage = null;
+                                                    targetControl.BackgroundImage = null;
                                                 }
-                                                if (controlValue2 == "Image" && controllExsites.GetType() == typeof(PictureBox)) {
-                                                    ((PictureBox)controllExsites).Image = null;
+                                                if (controlValue2 == "Image" && targetControl.GetType() == typeof(PictureBox)) {
+                                                    ((PictureBox)targetControl).Image = null;
                                                 }
                                             }
                                         }
@@ -384,97 +384,97 @@ namespace DorsaVio.Functions
                                         if (string.IsNullOrEmpty(controlValue) == false && string.IsNullOrEmpty(controlValue2) == false) {
 
                                             //Skin settings for a Control
-                                            if (controllExsites != null) {
+                                            if (targetControl != null) {
                                                 try
                                                 {
                                                     switch (controlValue2) {
                                                         case "Icon":
-                                                            if (controllExsites.GetType().Namespace.Trim().ToLower().EndsWith(".forms")) //Windows-Forms-Controls
+                                                            if (targetControl.GetType().Namespace.Trim().ToLower().EndsWith(".forms")) //Windows-Forms-Controls
                                                             {
-                                                                ((Form)controllExsites).Icon = System.Drawing.Icon.ExtractAssociatedIcon(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue));
+                                                                ((Form)targetControl).Icon = System.Drawing.Icon.ExtractAssociatedIcon(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue));
                                                             }
                                                             break;
                                                         case "Image":
-                                                            if (controllExsites.GetType() == typeof(PictureBox)) {
-                                                                ((PictureBox)controllExsites).Image = ImageFunctions._imageFromFile(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue), true);
+                                                            if (targetControl.GetType() == typeof(PictureBox)) {
+                                                                ((PictureBox)targetControl).Image = ImageFunctions._imageFromFile(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue), true);
                                                             }
                                                             else {
-                                                                ((PictureBox)controllExsites).Image = null;
+                                                                ((PictureBox)targetControl).Image = null;
                                                             }
 
                                                             break;
                                                         case "BackgroundImage":
                                                             if (enableBackgroundImage == true) {
-                                                                controllExsites.BackgroundImage = ImageFunctions._imageFromFile(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue), true);
+                                                                targetControl.BackgroundImage = ImageFunctions._imageFromFile(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue), true);
                                                             }
-                                                            else if (controllExsites.GetType() != typeof(Form) && controllExsites.GetType() != typeof(Panel)) {
-                                                                controllExsites.BackgroundImage = ImageFunctions._imageFromFile(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue), true);
+                                                            else if (targetControl.GetType() != typeof(Form) && targetControl.GetType() != typeof(Panel)) {
+                                                                targetControl.BackgroundImage = ImageFunctions._imageFromFile(Path.Combine(RunTime.__applicationThemeSkinPath + @"\" + __themeName + @"\images", controlValue), true);
                                                             }
                                                             break;
                                                         case "BackColor":
-                                                            controllExsites.BackColor = SkinControlsHelper._getColor(controlValue, Color.Transparent);
+                                                            targetControl.BackColor = SkinControlsHelper._getColor(controlValue, Color.Transparent);
                                                             break;
                                                         case "ForeColor":
-                                                            controllExsites.ForeColor = SkinControlsHelper._getColor(controlValue, Color.Transparent);
+                                                            targetControl.ForeColor = SkinControlsHelper._getColor(controlValue, Color.Transparent);
                                                             break;
                                                         case "GridColor":
-                                                            if (controllExsites.GetType().Name.Trim().ToLower() == "datagridview") {
-                                                                ((DataGridView)controllExsites).GridColor = SkinControlsHelper._getColor(controlValue, Color.Black);
+                                                            if (targetControl.GetType().Name.Trim().ToLower() == "datagridview") {
+                                                                ((DataGridView)targetControl).GridColor = SkinControlsHelper._getColor(controlValue, Color.Black);
                                                             }
                                                             break;
                                                         case "BackgroundColor":
-                                                            if (controllExsites.GetType().Name.Trim().ToLower() == "datagridview") {
-                                                                ((DataGridView)controllExsites).BackgroundColor = SkinControlsHelper._getColor(controlValue, Color.White);
+                                                            if (targetControl.GetType().Name.Trim().ToLower() == "datagridview") {
+                                                                ((DataGridView)targetControl).BackgroundColor = SkinControlsHelper._getColor(controlValue, Color.White);
                                                             }
 
                                                             break;
                                                         case "AlternatingRowsDefaultCellStyle":
-                                                            if (controllExsites.GetType().Name.Trim().ToLower() == "datagridview") {
+                                                            if (targetControl.GetType().Name.Trim().ToLower() == "datagridview") {
                                                                 if (controlValue.IndexOf("|") > 0 && controlValue.Split('|').Length > 3) {
 
-                                                                    ((DataGridView)controllExsites).AlternatingRowsDefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.White);
-                                                                    ((DataGridView)controllExsites).AlternatingRowsDefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.Blue);
-                                                                    ((DataGridView)controllExsites).AlternatingRowsDefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.White);
-                                                                    ((DataGridView)controllExsites).AlternatingRowsDefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.DarkBlue);
+                                                                    ((DataGridView)targetControl).AlternatingRowsDefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.White);
+                                                                    ((DataGridView)targetControl).AlternatingRowsDefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.Blue);
+                                                                    ((DataGridView)targetControl).AlternatingRowsDefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.White);
+                                                                    ((DataGridView)targetControl).AlternatingRowsDefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.DarkBlue);
                                                                 }
 
-                                                                ((DataGridView)controllExsites).AlternatingRowsDefaultCellStyle.Font = SkinControlsHelper._getFont(null, controllExsites.Font, fontSize);
+                                                                ((DataGridView)targetControl).AlternatingRowsDefaultCellStyle.Font = SkinControlsHelper._getFont(null, targetControl.Font, fontSize);
                                                             }
                                                             break;
                                                         case "DefaultCellStyle":
-                                                            if (controllExsites.GetType().Name.Trim().ToLower() == "datagridview") {
+                                                            if (targetControl.GetType().Name.Trim().ToLower() == "datagridview") {
                                                                 if (controlValue.IndexOf("|") > 0 && controlValue.Split('|').Length > 3) {
 
-                                                                    ((DataGridView)controllExsites).DefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.Black);
-                                                                    ((DataGridView)controllExsites).DefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.White);
-                                                                    ((DataGridView)controllExsites).DefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.White);
-                                                                    ((DataGridView)controllExsites).DefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.DarkBlue);
+                                                                    ((DataGridView)targetControl).DefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.Black);
+                                                                    ((DataGridView)targetControl).DefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.White);
+                                                                    ((DataGridView)targetControl).DefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.White);
+                                                                    ((DataGridView)targetControl).DefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.DarkBlue);
 
-                                                                    ((DataGridView)controllExsites).RowsDefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.White);
-                                                                    ((DataGridView)controllExsites).RowsDefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.Blue);
-                                                                    ((DataGridView)controllExsites).RowsDefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.White);
-                                                                    ((DataGridView)controllExsites).RowsDefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.DarkBlue);
+                                                                    ((DataGridView)targetControl).RowsDefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.White);
+                                                                    ((DataGridView)targetControl).RowsDefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.Blue);
+                                                                    ((DataGridView)targetControl).RowsDefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.White);
+                                                                    ((DataGridView)targetControl).RowsDefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.DarkBlue);
 
                                                                 }
 
-                                                                ((DataGridView)controllExsites).DefaultCellStyle.Font = SkinControlsHelper._getFont(null, controllExsites.Font, fontSize);
+                                                                ((DataGridView)targetControl).DefaultCellStyle.Font = SkinControlsHelper._getFont(null, targetControl.Font, fontSize);
 
-                                                                ((DataGridView)controllExsites).RowsDefaultCellStyle.Font = SkinControlsHelper._getFont(null, controllExsites.Font, fontSize);
+                                                                ((DataGridView)targetControl).RowsDefaultCellStyle.Font = SkinControlsHelper._getFont(null, targetControl.Font, fontSize);
 
                                                             }
 
                                                             break;
                                                         case "ColumnHeadersDefaultCellStyle":
-                                                            if (controllExsites.GetType().Name.Trim().ToLower() == "datagridview") {
+                                                            if (targetControl.GetType().Name.Trim().ToLower() == "datagridview") {
                                                                 if (controlValue.IndexOf("|") > 0 && controlValue.Split('|').Length > 3) {
 
-                                                                    ((DataGridView)controllExsites).ColumnHeadersDefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.Transparent);
-                                                                    ((DataGridView)controllExsites).ColumnHeadersDefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.Transparent);
-                                                                    ((DataGridView)controllExsites).ColumnHeadersDefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.Transparent);
-                                                                    ((DataGridView)controllExsites).ColumnHeadersDefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.Transparent);
+                                                                    ((DataGridView)targetControl).ColumnHeadersDefaultCellStyle.ForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[0], Color.Transparent);
+                                                                    ((DataGridView)targetControl).ColumnHeadersDefaultCellStyle.BackColor = SkinControlsHelper._getColor(controlValue.Split('|')[1], Color.Transparent);
+                                                                    ((DataGridView)targetControl).ColumnHeadersDefaultCellStyle.SelectionForeColor = SkinControlsHelper._getColor(controlValue.Split('|')[2], Color.Transparent);
+                                                                    ((DataGridView)targetControl).ColumnHeadersDefaultCellStyle.SelectionBackColor = SkinControlsHelper._getColor(controlValue.Split('|')[3], Color.Transparent);
 
                                                                 }
-                                                                ((DataGridView)controllExsites).ColumnHeadersDefaultCellStyle.Font = SkinControlsHelper._getFont(null, controllExsites.Font, fontSize);
+                                                                ((DataGridView)targetControl).ColumnHeadersDefaultCellStyle.Font = SkinControlsHelper._getFont(null, targetControl.Font, fontSize);
 
                                                             }
 
