@@ -320,7 +320,7 @@ namespace DorsaVio.Functions
 
             string dotControlName = null;
             string controlValue = null;
-            string controlValue2 = null;
+            string propertyName = null;
             System.Windows.Forms.Control targetControl = null;
             System.Windows.Forms.ToolStripItem toolStripItem = null;
 
@@ -336,10 +336,10 @@ namespace DorsaVio.Functions
 
                                 if (element.StartsWith("::")) {
                                     controlValue = element.Split('=')[1].Trim();
-                                    controlValue2 = element.Split('=')[0].Trim();
+                                    propertyName = element.Split('=')[0].Trim();
 
                                     // Global Skin Settings
-                                    if ((controlValue2 == "::EnableVisualStyles") && (Validation._isBool(controlValue) == true && Format._convertToBool(controlValue) == true)) {
+                                    if ((propertyName == "::EnableVisualStyles") && (Validation._isBool(controlValue) == true && Format._convertToBool(controlValue) == true)) {
                                         Application.EnableVisualStyles();
                                     }
                                 }
@@ -351,7 +351,7 @@ namespace DorsaVio.Functions
 
                                         if (dotControlName.Split('.').Length > 2) {
                                             controlValue = element.Split('=')[1].Trim();
-                                            controlValue2 = dotControlName.Split('.')[2].Trim();
+                                            propertyName = dotControlName.Split('.')[2].Trim();
                                             dotControlName = dotControlName.Split('.')[1].Trim();
                                             targetControl = null;
                                             if (control.Controls.Find(dotControlName, true).Length > 0) {
@@ -360,7 +360,7 @@ namespace DorsaVio.Functions
                                         }
                                         else {
                                             controlValue = element.Split('=')[1].Trim();
-                                            controlValue2 = dotControlName.Split('.')[1].Trim();
+                                            propertyName = dotControlName.Split('.')[1].Trim();
                                             dotControlName = dotControlName.Split('.')[0].Trim();
                                             targetControl = control;
                                         }
@@ -369,11 +369,11 @@ namespace DorsaVio.Functions
                                         // dispose
                                         try
                                         {
-                                            if (targetControl != null && string.IsNullOrEmpty(controlValue2) == false) {
-                                                if (controlValue2 == "BackgroundImage") {
+                                            if (targetControl != null && string.IsNullOrEmpty(propertyName) == false) {
+                                                if (propertyName == "BackgroundImage") {
                                                     targetControl.BackgroundImage = null;
                                                 }
-                                                if (controlValue2 == "Image" && targetControl.GetType() == typeof(PictureBox)) {
+                                                if (propertyName == "Image" && targetControl.GetType() == typeof(PictureBox)) {
                                                     ((PictureBox)targetControl).Image = null;
                                                 }
                                             }
@@ -381,13 +381,13 @@ namespace DorsaVio.Functions
                                         catch {
                                         }
 
-                                        if (string.IsNullOrEmpty(controlValue) == false && string.IsNullOrEmpty(controlValue2) == false) {
+                                        if (string.IsNullOrEmpty(controlValue) == false && string.IsNullOrEmpty(propertyName) == false) {
 
                                             //Skin settings for a Control
                                             if (targetControl != null) {
                                                 try
                                                 {
-                                                    switch (controlValue2) {
+                                                    switch (propertyName) {
                                                         case "Icon":
                                                             if (targetControl.GetType().Namespace.Trim().ToLower().EndsWith(".forms")) //Windows-Forms-Controls
                                                             {
@@ -495,7 +495,7 @@ namespace DorsaVio.Functions
 
                                                 toolStripItem.Font = SkinControlsHelper._getFont(null, toolStripItem.Font, fontSize);
 
-                                                switch (controlValue2) {
+                                                switch (propertyName) {
                                                     case "BackColor":
                                                         toolStripItem.BackColor = SkinControlsHelper._getColor(controlValue, Color.Transparent);
                                                         break;
