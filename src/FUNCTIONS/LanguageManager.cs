@@ -98,7 +98,7 @@ namespace DorsaVio.Functions
 
             try
             {
-                if (window != null && window != null && __elements != null && __elements.Count > 0)
+                if (window != null && __elements != null && __elements.Count > 0)
                 {
                     // Wind.
                     text = _getControlText(windowName + ".Title");
@@ -268,7 +268,7 @@ namespace DorsaVio.Functions
             return back;
         }
 
-        public bool _setDataGridViewColums(DataGridView dataGridView)
+        public bool _setDataGridViewColumns(DataGridView dataGridView)
         {
             var back = false;
             try
@@ -292,7 +292,7 @@ namespace DorsaVio.Functions
             return back;
         }
 
-        public string _getText(string text, bool caseSensitiv = true)
+        public string _getText(string text, bool caseSensitive = true)
         {
             var back = "";
             try
@@ -304,7 +304,7 @@ namespace DorsaVio.Functions
                     back = text;
                     if (__elements != null && __elements.Count > 0)
                     {
-                        if (caseSensitiv)
+                        if (caseSensitive)
                             back = __elements.Find(e => e.StartsWith("::" + text + "="));
                         else
                             back = __elements.Find(e => e.Trim().ToLower().StartsWith("::" + text.Trim().ToLower() + "="));

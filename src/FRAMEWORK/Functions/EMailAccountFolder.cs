@@ -213,7 +213,7 @@ namespace DorsaVio.Functions
                 if (folderInfo != null && imapFolderInfos != null)
                 {
                     CommonFolders commonFolders = new CommonFolders(imapFolderInfos);
-                    if (useTopParent && folderInfo.Parent != null) for (; folderInfo.Parent != null && folderInfo.Parent != null; folderInfo = folderInfo.Parent) { }
+                    if (useTopParent && folderInfo.Parent != null) for (; folderInfo.Parent != null; folderInfo = folderInfo.Parent) { }
 
                     if (commonFolders.Inbox == folderInfo || commonFolders.AllMail == folderInfo) eMailFolderType = EMailFolderType.InBox;
                     if (commonFolders.Archive == folderInfo) eMailFolderType = EMailFolderType.Archive;

@@ -112,14 +112,14 @@ namespace DorsaVio.Functions
             bool functionReturnValue = false;
             string controlValue = null;
             string controlValue2 = null;
-            System.Collections.Generic.IEnumerable<System.Windows.Controls.Label> labelControlls = null;
-            System.Collections.Generic.IEnumerable<System.Windows.Controls.MenuItem> menuItemControlls = null;
-            System.Collections.Generic.IEnumerable<System.Windows.Controls.MediaElement> mediaElementControlls = null;
-            System.Collections.Generic.IEnumerable<System.Windows.Controls.Image> imageControlls = null;
+            System.Collections.Generic.IEnumerable<System.Windows.Controls.Label> labelControls = null;
+            System.Collections.Generic.IEnumerable<System.Windows.Controls.MenuItem> menuItemControls = null;
+            System.Collections.Generic.IEnumerable<System.Windows.Controls.MediaElement> mediaElementControls = null;
+            System.Collections.Generic.IEnumerable<System.Windows.Controls.Image> imageControls = null;
 
             try
             {
-                if (window != null && window != null && __elements != null && __elements.Count > 0) {
+                if (window != null && __elements != null && __elements.Count > 0) {
 
                     if (RunTime._configManager.__extendSettingsEnabled == false) {
                         // MainWindow.BackColor
@@ -136,9 +136,9 @@ namespace DorsaVio.Functions
                         }
                     }
 
-                    imageControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.Image>(window);
-                    if (imageControlls != null) {
-                        foreach (System.Windows.Controls.Image image in imageControlls) {
+                    imageControls = ControlsHelper._findVisualChildren<System.Windows.Controls.Image>(window);
+                    if (imageControls != null) {
+                        foreach (System.Windows.Controls.Image image in imageControls) {
                             if (string.IsNullOrEmpty(image.Name) == false) {
 
                                 // ..\themes\..\<windowName>.<controlName>.Source
@@ -148,10 +148,10 @@ namespace DorsaVio.Functions
                                     {
                                         bool imageFromIconset = false;
                                         if (string.IsNullOrEmpty(RunTime._configManager.__themeIconSet) == false) {
-                                            string pathIConSetImage = Path.Combine(RunTime._configManager.__themeIconSet, controlValue);
-                                            if (IO._isFileType(pathIConSetImage, IO.FileType.image) == true && IO._existFile(pathIConSetImage) == true) {
+                                            string pathIconSetImage = Path.Combine(RunTime._configManager.__themeIconSet, controlValue);
+                                            if (IO._isFileType(pathIconSetImage, IO.FileType.image) == true && IO._existFile(pathIconSetImage) == true) {
                                                 imageFromIconset = true;
-                                                image.Source = new BitmapImage(new Uri(pathIConSetImage, UriKind.Absolute));
+                                                image.Source = new BitmapImage(new Uri(pathIconSetImage, UriKind.Absolute));
                                             }
                                         }
 
@@ -177,9 +177,9 @@ namespace DorsaVio.Functions
 
                     if (RunTime._configManager.__extendSettingsEnabled == false) {
 
-                        mediaElementControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.MediaElement>(window);
-                        if (mediaElementControlls != null) {
-                            foreach (System.Windows.Controls.MediaElement mediaElement in mediaElementControlls) {
+                        mediaElementControls = ControlsHelper._findVisualChildren<System.Windows.Controls.MediaElement>(window);
+                        if (mediaElementControls != null) {
+                            foreach (System.Windows.Controls.MediaElement mediaElement in mediaElementControls) {
                                 if (string.IsNullOrEmpty(mediaElement.Name) == false) {
 
                                     // ..\themes\..\<windowName>.<controlName>.Source
@@ -229,10 +229,10 @@ namespace DorsaVio.Functions
                         }
                     }
 
-                    labelControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.Label>(window);
+                    labelControls = ControlsHelper._findVisualChildren<System.Windows.Controls.Label>(window);
 
-                    if (labelControlls != null) {
-                        foreach (System.Windows.Controls.Label label in labelControlls) {
+                    if (labelControls != null) {
+                        foreach (System.Windows.Controls.Label label in labelControls) {
                             if (string.IsNullOrEmpty(label.Name) == false && _nonUserStyle(label.Tag) == false) {
                                 try
                                 {
@@ -265,9 +265,9 @@ namespace DorsaVio.Functions
                         _menueItemsRecursion(dataGrid.ContextMenu.Items, windowName);
                     }
 
-                    menuItemControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.MenuItem>(window);
-                    if (menuItemControlls != null) {
-                        foreach (System.Windows.Controls.MenuItem mitem in menuItemControlls) {
+                    menuItemControls = ControlsHelper._findVisualChildren<System.Windows.Controls.MenuItem>(window);
+                    if (menuItemControls != null) {
+                        foreach (System.Windows.Controls.MenuItem mitem in menuItemControls) {
 
                             if (string.IsNullOrEmpty(mitem.Name) == false) {
                                 try
@@ -629,9 +629,9 @@ namespace DorsaVio.Functions
                             window.Background = new LinearGradientBrush(SkinControlsHelper._getColor(RunTime._configManager.__extendSettingsColorGradientLeft, Colors.White), SkinControlsHelper._getColor(RunTime._configManager.__extendSettingsColorGradientRight, Colors.White), new System.Windows.Point(0.0, 0.0), new System.Windows.Point(0.7, 0.85));
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.MediaElement> mediaElementControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.MediaElement>(window);
-                        if (mediaElementControlls != null) {
-                            foreach (System.Windows.Controls.MediaElement mediaElement in mediaElementControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.MediaElement> mediaElementControls = ControlsHelper._findVisualChildren<System.Windows.Controls.MediaElement>(window);
+                        if (mediaElementControls != null) {
+                            foreach (System.Windows.Controls.MediaElement mediaElement in mediaElementControls) {
                                 if (string.IsNullOrEmpty(mediaElement.Name) == false) {
 
                                     try
@@ -689,10 +689,10 @@ namespace DorsaVio.Functions
 
                         // Fonts and font colors
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.Label> labelControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.Label>(window);
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.Label> labelControls = ControlsHelper._findVisualChildren<System.Windows.Controls.Label>(window);
 
-                        if (labelControlls != null) {
-                            foreach (System.Windows.Controls.Label label in labelControlls) {
+                        if (labelControls != null) {
+                            foreach (System.Windows.Controls.Label label in labelControls) {
                                 if (label != null) {
 
                                     if (label.Name == "LabelInfoPanel" && RunTime._configManager.__extendSettingsInfoPanelImageEnabled == true && string.IsNullOrEmpty(RunTime._configManager.__extendSettingsInfoPanelImage) == false && RunTime._configManager.__extendSettingsInfoPanelImage.Contains(";")) {
@@ -730,9 +730,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.TextBlock> textBlockControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.TextBlock>(window);
-                        if (textBlockControlls != null) {
-                            foreach (System.Windows.Controls.TextBlock textBlock in textBlockControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.TextBlock> textBlockControls = ControlsHelper._findVisualChildren<System.Windows.Controls.TextBlock>(window);
+                        if (textBlockControls != null) {
+                            foreach (System.Windows.Controls.TextBlock textBlock in textBlockControls) {
                                 if (textBlock != null && string.IsNullOrEmpty(textBlock.Name) == false) {
 
                                     if (_nonUserStyle(textBlock.Tag) == false) {
@@ -767,10 +767,10 @@ namespace DorsaVio.Functions
                         }
 
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.CheckBox> checkBoxControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.CheckBox>(window);
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.CheckBox> checkBoxControls = ControlsHelper._findVisualChildren<System.Windows.Controls.CheckBox>(window);
 
-                        if (checkBoxControlls != null) {
-                            foreach (System.Windows.Controls.CheckBox checkBox in checkBoxControlls) {
+                        if (checkBoxControls != null) {
+                            foreach (System.Windows.Controls.CheckBox checkBox in checkBoxControls) {
                                 if (checkBox != null) {
 
                                     if (_nonUserStyle(checkBox.Tag) == false) {
@@ -800,9 +800,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.RadioButton> radioButtonControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.RadioButton>(window);
-                        if (radioButtonControlls != null) {
-                            foreach (System.Windows.Controls.RadioButton radioButton in radioButtonControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.RadioButton> radioButtonControls = ControlsHelper._findVisualChildren<System.Windows.Controls.RadioButton>(window);
+                        if (radioButtonControls != null) {
+                            foreach (System.Windows.Controls.RadioButton radioButton in radioButtonControls) {
                                 if (radioButton != null) {
 
                                     if (_nonUserStyle(radioButton.Tag) == false) {
@@ -832,9 +832,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.Button> buttonControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.Button>(window);
-                        if (buttonControlls != null) {
-                            foreach (System.Windows.Controls.Button button in buttonControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.Button> buttonControls = ControlsHelper._findVisualChildren<System.Windows.Controls.Button>(window);
+                        if (buttonControls != null) {
+                            foreach (System.Windows.Controls.Button button in buttonControls) {
                                 if (button != null) {
                                     // no foreground color becauser use the image buttons
                                     // no backcolor also
@@ -852,9 +852,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.TabItem> tabItemControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.TabItem>(window);
-                        if (tabItemControlls != null) {
-                            foreach (System.Windows.Controls.TabItem tabItem in tabItemControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.TabItem> tabItemControls = ControlsHelper._findVisualChildren<System.Windows.Controls.TabItem>(window);
+                        if (tabItemControls != null) {
+                            foreach (System.Windows.Controls.TabItem tabItem in tabItemControls) {
                                 if (tabItem != null) {
 
                                     if (RunTime._configManager.__extendSettingsEnableFontFamily == true && _nonUserStyleExplicit(tabItem.Tag) == false) {
@@ -872,9 +872,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.ComboBoxItem> comboBoxItemControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.ComboBoxItem>(window);
-                        if (comboBoxItemControlls != null) {
-                            foreach (System.Windows.Controls.ComboBoxItem comboBoxItem in comboBoxItemControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.ComboBoxItem> comboBoxItemControls = ControlsHelper._findVisualChildren<System.Windows.Controls.ComboBoxItem>(window);
+                        if (comboBoxItemControls != null) {
+                            foreach (System.Windows.Controls.ComboBoxItem comboBoxItem in comboBoxItemControls) {
                                 if (comboBoxItem != null) {
 
                                     if (RunTime._configManager.__extendSettingsEnableFontFamily == true && _nonUserStyleExplicit(comboBoxItem.Tag) == false) {
@@ -892,9 +892,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.ListBoxItem> listBoxItemControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.ListBoxItem>(window);
-                        if (listBoxItemControlls != null) {
-                            foreach (System.Windows.Controls.ListBoxItem listBoxItem in listBoxItemControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.ListBoxItem> listBoxItemControls = ControlsHelper._findVisualChildren<System.Windows.Controls.ListBoxItem>(window);
+                        if (listBoxItemControls != null) {
+                            foreach (System.Windows.Controls.ListBoxItem listBoxItem in listBoxItemControls) {
                                 if (listBoxItem != null) {
 
                                     if (RunTime._configManager.__extendSettingsEnableFontFamily == true && _nonUserStyleExplicit(listBoxItem.Tag) == false) {
@@ -912,9 +912,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.MenuItem> menuItemControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.MenuItem>(window);
-                        if (menuItemControlls != null) {
-                            foreach (System.Windows.Controls.MenuItem menuItem in menuItemControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.MenuItem> menuItemControls = ControlsHelper._findVisualChildren<System.Windows.Controls.MenuItem>(window);
+                        if (menuItemControls != null) {
+                            foreach (System.Windows.Controls.MenuItem menuItem in menuItemControls) {
                                 if (menuItem != null) {
                                     if (_nonUserStyle(menuItem.Tag) == false) {
                                         if (RunTime._configManager.__extendSettingsForegroundColorEnabled == true || RunTime._configManager.__extendSettingsEnableFontFamily == true) {
@@ -934,9 +934,9 @@ namespace DorsaVio.Functions
                             }
                         }
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.TreeView> treeViewControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.TreeView>(window);
-                        if (treeViewControlls != null) {
-                            foreach (System.Windows.Controls.TreeView treeView in treeViewControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.TreeView> treeViewControls = ControlsHelper._findVisualChildren<System.Windows.Controls.TreeView>(window);
+                        if (treeViewControls != null) {
+                            foreach (System.Windows.Controls.TreeView treeView in treeViewControls) {
                                 if (treeView != null) {
                                     if (_nonUserStyle(treeView.Tag) == false && RunTime._configManager.__extendSettingsEnableFontFamily == true) {
                                         if (string.IsNullOrEmpty(RunTime._configManager.__extendSettingsFontFamily) == false) {
@@ -956,9 +956,9 @@ namespace DorsaVio.Functions
 
 
 
-                        System.Collections.Generic.IEnumerable<System.Windows.Controls.DataGrid> dataGridControlls = ControlsHelper._findVisualChildren<System.Windows.Controls.DataGrid>(window);
-                        if (dataGridControlls != null) {
-                            foreach (System.Windows.Controls.DataGrid dataGrid in dataGridControlls) {
+                        System.Collections.Generic.IEnumerable<System.Windows.Controls.DataGrid> dataGridControls = ControlsHelper._findVisualChildren<System.Windows.Controls.DataGrid>(window);
+                        if (dataGridControls != null) {
+                            foreach (System.Windows.Controls.DataGrid dataGrid in dataGridControls) {
                                 if (dataGrid != null && dataGrid.ContextMenu != null) {
 
                                     if (_nonUserStyle(dataGrid.Tag) == false && RunTime._configManager.__extendSettingsEnableFontFamily == true) {
