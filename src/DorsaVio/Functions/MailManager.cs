@@ -2587,7 +2587,7 @@ namespace DorsaVio.Functions
         public bool _createSubFolder(string eMailFolder, string createFolder)
         {
             bool result = false;
-            FolderInfo pop3Folder = null;
+            FolderInfo createdFolder = null;
             List<FolderInfo> imapFolders = null;
             try
             {
@@ -2618,8 +2618,8 @@ namespace DorsaVio.Functions
                                     {
                                         this.__eMailAccount.__imap.CreateFolder(imapFolderName);
                                         imapFolders = this.__eMailAccount.__imap.GetFolders();
-                                        pop3Folder = imapFolders.Find(x => x.Name == imapFolderName);
-                                        result = pop3Folder != null;
+                                        createdFolder = imapFolders.Find(x => x.Name == imapFolderName);
+                                        result = createdFolder != null;
                                     }
                                 }
                             }
@@ -2635,17 +2635,17 @@ namespace DorsaVio.Functions
                         }
                     }
 
-                    if (result == true && pop3Folder != null && imapFolders != null)
+                    if (result == true && createdFolder != null && imapFolders != null)
                     {
-                        string localPath = Path.Combine(RunTime.__applicationEMailPath, this.__eMailAccount.__eMailAddress, pop3Folder.Name);
+                        string localPath = Path.Combine(RunTime.__applicationEMailPath, this.__eMailAccount.__eMailAddress, createdFolder.Name);
                         localPath = localPath.Replace("/", @"\");
                         if (IO._createFolder(localPath) == true)
                         {
                             new FolderState()
                             {
-                                __eMailFolderType = EMailFolderHelper._getEMailFolderType(pop3Folder, imapFolders, true),
+                                __eMailFolderType = EMailFolderHelper._getEMailFolderType(createdFolder, imapFolders, true),
                                 __hidden = false,
-                                __newFolderName = pop3Folder.ShortName.Trim()
+                                __newFolderName = createdFolder.ShortName.Trim()
                             }._save(localPath);
                         }
                     }
