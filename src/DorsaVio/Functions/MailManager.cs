@@ -1494,7 +1494,7 @@ namespace DorsaVio.Functions
                     this.__eMailAccount.__OAuthAccessToken = credential.Token.AccessToken;
                     this.__eMailAccount.__OAuthRefreshToken = credential.Token.RefreshToken;
                     this.__eMailAccount.__OAuthIdToken = credential.Token.IdToken;
-                    this.__eMailAccount.__OAuthTokenTimeout = credential.Token.IssuedUtc.AddSeconds((double)credential.Token.ExpiresInSeconds.GetValueOrDefault());
+                    this.__eMailAccount.__OAuthTokenTimeout = credential.Token.IssuedUtc.AddSeconds(credential.Token.ExpiresInSeconds.GetValueOrDefault());
                     this.__eMailAccount._save();
                     this.__eMailAccount.__imap.LoginOAUTH2(this.__eMailAccount.__eMailAddress, this.__eMailAccount.__OAuthAccessToken);
                     return true;
@@ -1682,7 +1682,7 @@ namespace DorsaVio.Functions
                         if (eMailGridObject._loadFromEXT(fromAnswerEMailFilePath + ".ext") == true)
                         {
                             string toEMailPath = RunTime.__applicationEMailPath;
-                            toEMailPath = Path.Combine(toEMailPath, this.__eMailAccount.__eMailAddress, eMailFolder, eMailID.ToString() + ".eml");
+                            toEMailPath = Path.Combine(toEMailPath, this.__eMailAccount.__eMailAddress, eMailFolder, eMailID + ".eml");
                             toEMailPath = toEMailPath.Replace("/", @"\").Replace(@"\\", @"\");
                             eMailGridObject.__answerEMailFilePath = toEMailPath;
 
@@ -1976,11 +1976,11 @@ namespace DorsaVio.Functions
                                 string eMailFolder = this._getImapFolderName(this.__eMailAccount, EMailFolderType.Sent, "Sent");
                                 if (String.IsNullOrEmpty(resultUpload) == false && String.IsNullOrEmpty(eMailFolder) == false)
                                 {
-                                    result = this._saveEMailToLocalFolder(eMailFolder, eMail, resultUpload.ToString(), true, EMailState.Read, false);
+                                    result = this._saveEMailToLocalFolder(eMailFolder, eMail, resultUpload, true, EMailState.Read, false);
                                 }
                                 if (result == true)
                                 {
-                                    this._setAnswerEMailFilePath(eMail, eMailFolder, resultUpload.ToString());
+                                    this._setAnswerEMailFilePath(eMail, eMailFolder, resultUpload);
                                     IO._deleteFile(eMailFilePath);
                                     IO._deleteFile(eMailFilePath + ".htm");
                                     IO._deleteFile(eMailFilePath + ".html");
