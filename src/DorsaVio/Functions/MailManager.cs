@@ -1494,7 +1494,7 @@ namespace DorsaVio.Functions
                     this.__eMailAccount.__OAuthAccessToken = credential.Token.AccessToken;
                     this.__eMailAccount.__OAuthRefreshToken = credential.Token.RefreshToken;
                     this.__eMailAccount.__OAuthIdToken = credential.Token.IdToken;
-                    this.__eMailAccount.__OAuthTokenTimeout = credential.Token.IssuedUtc.AddSeconds((double)credential.Token.ExpiresInSeconds.GetValueOrDefault());
+                    this.__eMailAccount.__OAuthTokenTimeout = credential.Token.IssuedUtc.AddSeconds(credential.Token.ExpiresInSeconds.GetValueOrDefault());
                     this.__eMailAccount._save();
                     this.__eMailAccount.__imap.LoginOAUTH2(this.__eMailAccount.__eMailAddress, this.__eMailAccount.__OAuthAccessToken);
                     return true;
@@ -1682,7 +1682,7 @@ namespace DorsaVio.Functions
                         if (eMailGridObject._loadFromEXT(fromAnswerEMailFilePath + ".ext") == true)
                         {
                             string toEMailPath = RunTime.__applicationEMailPath;
-                            toEMailPath = Path.Combine(toEMailPath, this.__eMailAccount.__eMailAddress, eMailFolder, eMailID.ToString() + ".eml");
+                            toEMailPath = Path.Combine(toEMailPath, this.__eMailAccount.__eMailAddress, eMailFolder, eMailID + ".eml");
                             toEMailPath = toEMailPath.Replace("/", @"\").Replace(@"\\", @"\");
                             eMailGridObject.__answerEMailFilePath = toEMailPath;
 
@@ -1976,11 +1976,11 @@ namespace DorsaVio.Functions
                                 string eMailFolder = this._getImapFolderName(this.__eMailAccount, EMailFolderType.Sent, "Sent");
                                 if (String.IsNullOrEmpty(resultUpload) == false && String.IsNullOrEmpty(eMailFolder) == false)
                                 {
-                                    result = this._saveEMailToLocalFolder(eMailFolder, eMail, resultUpload.ToString(), true, EMailState.Read, false);
+                                    result = this._saveEMailToLocalFolder(eMailFolder, eMail, resultUpload, true, EMailState.Read, false);
                                 }
                                 if (result == true)
                                 {
-                                    this._setAnswerEMailFilePath(eMail, eMailFolder, resultUpload.ToString());
+                                    this._setAnswerEMailFilePath(eMail, eMailFolder, resultUpload);
                                     IO._deleteFile(eMailFilePath);
                                     IO._deleteFile(eMailFilePath + ".htm");
                                     IO._deleteFile(eMailFilePath + ".html");
@@ -2587,7 +2587,7 @@ namespace DorsaVio.Functions
         public bool _createSubFolder(string eMailFolder, string createFolder)
         {
             bool result = false;
-            FolderInfo pop3Folder = null;
+            FolderInfo createdFolder = null;
             List<FolderInfo> imapFolders = null;
             try
             {
@@ -2618,8 +2618,8 @@ namespace DorsaVio.Functions
                                     {
                                         this.__eMailAccount.__imap.CreateFolder(imapFolderName);
                                         imapFolders = this.__eMailAccount.__imap.GetFolders();
-                                        pop3Folder = imapFolders.Find(x => x.Name == imapFolderName);
-                                        result = pop3Folder != null;
+                                        createdFolder = imapFolders.Find(x => x.Name == imapFolderName);
+                                        result = createdFolder != null;
                                     }
                                 }
                             }
@@ -2635,17 +2635,17 @@ namespace DorsaVio.Functions
                         }
                     }
 
-                    if (result == true && pop3Folder != null && imapFolders != null)
+                    if (result == true && createdFolder != null && imapFolders != null)
                     {
-                        string localPath = Path.Combine(RunTime.__applicationEMailPath, this.__eMailAccount.__eMailAddress, pop3Folder.Name);
+                        string localPath = Path.Combine(RunTime.__applicationEMailPath, this.__eMailAccount.__eMailAddress, createdFolder.Name);
                         localPath = localPath.Replace("/", @"\");
                         if (IO._createFolder(localPath) == true)
                         {
                             new FolderState()
                             {
-                                __eMailFolderType = EMailFolderHelper._getEMailFolderType(pop3Folder, imapFolders, true),
+                                __eMailFolderType = EMailFolderHelper._getEMailFolderType(createdFolder, imapFolders, true),
                                 __hidden = false,
-                                __newFolderName = pop3Folder.ShortName.Trim()
+                                __newFolderName = createdFolder.ShortName.Trim()
                             }._save(localPath);
                         }
                     }
