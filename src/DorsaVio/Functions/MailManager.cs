@@ -399,8 +399,6 @@ namespace DorsaVio.Functions
                     &&
                     this.__eMailAccount.__connectionType == EMailAccount.ConnectionType.IMAP
                     &&
-                    Validation._isNumeric(eMailID) == true
-                    &&
                     Validation._isNumeric(eMailID) == true)
                 {
                     try
@@ -747,8 +745,6 @@ namespace DorsaVio.Functions
                     String.IsNullOrEmpty(eMailFolder) == false)
                 {
                     if (this.__eMailAccount.__connectionType == EMailAccount.ConnectionType.IMAP
-                        &&
-                        Validation._isNumeric(eMailID) == true
                         &&
                         Validation._isNumeric(eMailID) == true)
                     {
@@ -2214,7 +2210,6 @@ namespace DorsaVio.Functions
                 mailBuilder.RcptTo = eMail.RcptTo;
                 mailBuilder.Sender = eMail.Sender;
                 mailBuilder.Sensitivity = eMail.Sensitivity;
-                mailBuilder.InReplyTo = eMail.InReplyTo;
                 mailBuilder.Subject = eMail.Subject;
                 return mailBuilder.Create();
             }
