@@ -1141,7 +1141,7 @@ namespace DorsaVio.Functions
                         }
                         else
                         {
-                            if (this.__eMailAccount.__serverIncomingSSLTLS == EMailAccount.SSLType.Disabled)
+                            if (this.__eMailAccount.__serverIncomingSSLTLS == System.Security.Authentication.SslProtocols.None)
                             {
                                 imap.Connect(this.__eMailAccount.__serverIncoming, this.__eMailAccount.__serverIncomingPort);
                             }
@@ -1201,7 +1201,7 @@ namespace DorsaVio.Functions
                         }
                         else
                         {
-                            if (this.__eMailAccount.__serverIncomingSSLTLS == EMailAccount.SSLType.Disabled)
+                            if (this.__eMailAccount.__serverIncomingSSLTLS == System.Security.Authentication.SslProtocols.None)
                             {
                                 pop3.Connect(this.__eMailAccount.__serverIncoming, this.__eMailAccount.__serverIncomingPort);
                             }
@@ -1260,7 +1260,7 @@ namespace DorsaVio.Functions
                                 smtp.Connect(this.__eMailAccount.__serverOutgoing, this.__eMailAccount.__serverOutgoingPort);
                                 smtp.StartTLS();
                             }
-                            else if (this.__eMailAccount.__serverOutgoingSSLTLS == EMailAccount.SSLType.Disabled)
+                            else if (this.__eMailAccount.__serverOutgoingSSLTLS == System.Security.Authentication.SslProtocols.None)
                             {
                                 smtp.Connect(this.__eMailAccount.__serverOutgoing, this.__eMailAccount.__serverOutgoingPort);
                             }

@@ -146,11 +146,6 @@ namespace DorsaVio.Functions
             POP3
         }
 
-        public static class SSLType
-        {
-            public const SslProtocols Disabled = SslProtocols.None;
-        }
-
         public bool _isGoogleGMailAccount
         {
             get
