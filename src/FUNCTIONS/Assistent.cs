@@ -19,8 +19,8 @@ namespace DorsaVio.Functions
             public bool __autoClose { get; set; }
             public int __autoCloseSeconds { get; set; }
             public int __autoCloseRuns { get; set; }
-            public int __voiceWaitingMiliSeconds { get; set; }
-            public int __animationWaitingMiliSeconds { get; set; }
+            public int __voiceWaitingMilliSeconds { get; set; }
+            public int __animationWaitingMilliSeconds { get; set; }
             public int __animationImageSteps { get; set; }
             public int __animationSpeed { get; set; }
             public int __width { get; set; }
@@ -73,8 +73,8 @@ namespace DorsaVio.Functions
                     this.__width = 400;
                     this.__playSound = null;
                     this.__textToSpeak = null;
-                    this.__voiceWaitingMiliSeconds = 1500;
-                    this.__animationWaitingMiliSeconds = 50;
+                    this.__voiceWaitingMilliSeconds = 1500;
+                    this.__animationWaitingMilliSeconds = 50;
                     this.__animationSpeed = 50;
                     this.__playSoundEndless = true;
                     this.__animationImageSteps = 1;
@@ -131,10 +131,10 @@ namespace DorsaVio.Functions
                                                     this.__width = Format._convertToInt(assistentFileStreamLine.Split('=')[1].Trim());
                                                     break;
                                                 case "voicewaitingmiliseconds":
-                                                    this.__voiceWaitingMiliSeconds = Format._convertToInt(assistentFileStreamLine.Split('=')[1].Trim());
+                                                    this.__voiceWaitingMilliSeconds = Format._convertToInt(assistentFileStreamLine.Split('=')[1].Trim());
                                                     break;
                                                 case "animationwaitingmiliseconds":
-                                                    this.__animationWaitingMiliSeconds = Format._convertToInt(assistentFileStreamLine.Split('=')[1].Trim());
+                                                    this.__animationWaitingMilliSeconds = Format._convertToInt(assistentFileStreamLine.Split('=')[1].Trim());
                                                     break;
                                                 case "playsound":
                                                     if (!string.IsNullOrEmpty(assistentFileStreamLine.Split('=')[1].Trim()))

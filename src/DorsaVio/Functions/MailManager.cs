@@ -1700,7 +1700,7 @@ namespace DorsaVio.Functions
         {
             bool result = false;
             long resultUpload = 0;
-            int countAllAdresses = 0;
+            int countAllAddresses = 0;
             try
             {
                 if (this.__eMailAccount != null
@@ -1716,7 +1716,7 @@ namespace DorsaVio.Functions
 
                     if (Validation._isValidEmail(receiver) == true)
                     {
-                        countAllAdresses++;
+                        countAllAddresses++;
                     }
                     else if (String.IsNullOrEmpty(receiver) == false && receiver.IndexOf(";") > 0)
                     {
@@ -1725,14 +1725,14 @@ namespace DorsaVio.Functions
                         {
                             if (Validation._isValidEmail(receiverItem) == true)
                             {
-                                countAllAdresses++;
+                                countAllAddresses++;
                             }
                         }
                     }
 
                     if (Validation._isValidEmail(receiverCC) == true)
                     {
-                        countAllAdresses++;
+                        countAllAddresses++;
                     }
                     else if (String.IsNullOrEmpty(receiverCC) == false && receiverCC.IndexOf(";") > 0)
                     {
@@ -1741,14 +1741,14 @@ namespace DorsaVio.Functions
                         {
                             if (Validation._isValidEmail(receiverItem) == true)
                             {
-                                countAllAdresses++;
+                                countAllAddresses++;
                             }
                         }
                     }
 
                     if (Validation._isValidEmail(receiverBCC) == true)
                     {
-                        countAllAdresses++;
+                        countAllAddresses++;
                     }
                     else if (String.IsNullOrEmpty(receiverBCC) == false && receiverBCC.IndexOf(";") > 0)
                     {
@@ -1757,12 +1757,12 @@ namespace DorsaVio.Functions
                         {
                             if (Validation._isValidEmail(receiverItem) == true)
                             {
-                                countAllAdresses++;
+                                countAllAddresses++;
                             }
                         }
                     }
 
-                    if (isDraft == true || (isDraft == false && countAllAdresses > 0))
+                    if (isDraft == true || (isDraft == false && countAllAddresses > 0))
                     {
                         LoadHtmlConfiguration loadHtmlConfiguration = new LoadHtmlConfiguration()
                         {
@@ -2244,7 +2244,7 @@ namespace DorsaVio.Functions
 
         public IMail _createEMail(string receiver, string receiverCC, string receiverBCC, string subject, string body, string mediaFolder, List<string> attachments, HtmlParserHelper.ValidEMailHTMLReturnObject validEMailHTMLReturnObject = null, bool readReceipt = false, bool highPriority = false, bool saveAsDraftOrTemplate = false, string answerFromEMailID = null)
         {
-            int countAllAdresses = 0;
+            int countAllAddresses = 0;
             IMail eMail = null;
             try
             {
@@ -2261,7 +2261,7 @@ namespace DorsaVio.Functions
 
                     if (Validation._isValidEmail(receiver) == true)
                     {
-                        countAllAdresses++;
+                        countAllAddresses++;
                     }
                     else if (String.IsNullOrEmpty(receiver) == false && receiver.IndexOf(";") > 0)
                     {
@@ -2270,14 +2270,14 @@ namespace DorsaVio.Functions
                         {
                             if (Validation._isValidEmail(receiverItem) == true)
                             {
-                                countAllAdresses++;
+                                countAllAddresses++;
                             }
                         }
                     }
 
                     if (Validation._isValidEmail(receiverCC) == true)
                     {
-                        countAllAdresses++;
+                        countAllAddresses++;
                     }
                     else if (String.IsNullOrEmpty(receiverCC) == false && receiverCC.IndexOf(";") > 0)
                     {
@@ -2286,14 +2286,14 @@ namespace DorsaVio.Functions
                         {
                             if (Validation._isValidEmail(receiverItem) == true)
                             {
-                                countAllAdresses++;
+                                countAllAddresses++;
                             }
                         }
                     }
 
                     if (Validation._isValidEmail(receiverBCC) == true)
                     {
-                        countAllAdresses++;
+                        countAllAddresses++;
                     }
                     else if (String.IsNullOrEmpty(receiverBCC) == false && receiverBCC.IndexOf(";") > 0)
                     {
@@ -2302,12 +2302,12 @@ namespace DorsaVio.Functions
                         {
                             if (Validation._isValidEmail(receiverItem) == true)
                             {
-                                countAllAdresses++;
+                                countAllAddresses++;
                             }
                         }
                     }
 
-                    if (countAllAdresses > 0 || saveAsDraftOrTemplate == true)
+                    if (countAllAddresses > 0 || saveAsDraftOrTemplate == true)
                     {
                         LoadHtmlConfiguration loadHtmlConfiguration = new LoadHtmlConfiguration()
                         {

@@ -100,7 +100,7 @@ namespace DorsaVio.Functions
 
         public bool __toolsExecuteAdminDisable { get; set; }
 
-        public bool __autoCollapsInactiveEMailAccounts { get; set; }
+        public bool __autoCollapseInactiveEMailAccounts { get; set; }
 
         public bool __upDateCheckOnStart { get { return true; } }
 
@@ -1199,7 +1199,7 @@ namespace DorsaVio.Functions
                                                             {
                                                                 if (Validation._isBool(_configLine.Split('=')[1].Trim()))
                                                                 {
-                                                                    __autoCollapsInactiveEMailAccounts = Format._convertToBool(_configLine.Split('=')[1].Trim());
+                                                                    __autoCollapseInactiveEMailAccounts = Format._convertToBool(_configLine.Split('=')[1].Trim());
                                                                 }
                                                                 break;
                                                             }
@@ -1632,7 +1632,7 @@ namespace DorsaVio.Functions
 
                 _fileContent += "updatecheckonstart=" + Format._convertBoolToYesNo(__upDateCheckOnStart, "1", "0") + Environment.NewLine;
 
-                _fileContent += "autocollapsinactiveemailaccounts=" + Format._convertBoolToYesNo(__autoCollapsInactiveEMailAccounts, "1", "0") + Environment.NewLine;
+                _fileContent += "autocollapsinactiveemailaccounts=" + Format._convertBoolToYesNo(__autoCollapseInactiveEMailAccounts, "1", "0") + Environment.NewLine;
 
                 _fileContent += "toolsexecuteadmindisable=" + Format._convertBoolToYesNo(__toolsExecuteAdminDisable, "1", "0") + Environment.NewLine;
 
@@ -2041,7 +2041,7 @@ namespace DorsaVio.Functions
             __themeName = "klassisch";
             __language = RunTime.__languages.de;
             __mailHilfeURL = "";
-            __autoCollapsInactiveEMailAccounts = false;
+            __autoCollapseInactiveEMailAccounts = false;
             __webServiceURL = "";
 
             __eMailStateProgressbar = 10;

@@ -217,7 +217,7 @@ namespace DorsaVio.Functions
             }
         }
 
-        public static byte[] _resizeImage(Image imgToResize, System.Drawing.Size size, ConversionQualitity qualitity)
+        public static byte[] _resizeImage(Image imgToResize, System.Drawing.Size size, ConversionQualitity quality)
         {
             int sourceWidth = imgToResize.Width;
             int sourceHeight = imgToResize.Height;
@@ -248,14 +248,14 @@ namespace DorsaVio.Functions
             }
             using (imgToResize = new Bitmap(imgToResize, new System.Drawing.Size(destWidth, destHeight)))
             {
-                return _compressImage(imgToResize, qualitity);
+                return _compressImage(imgToResize, quality);
             }
         }
 
-        private static byte[] _compressImage(Image image, ConversionQualitity qualitity)
+        private static byte[] _compressImage(Image image, ConversionQualitity quality)
         {
             int imageCompressRatio = 100;
-            switch (qualitity)
+            switch (quality)
             {
                 case ConversionQualitity.low:
                     imageCompressRatio = 25;
@@ -276,7 +276,7 @@ namespace DorsaVio.Functions
             }
         }
 
-        public static void _resizeImage(int newWidth, int newHeight, string filePath, float resolution = 200, ConversionQualitity qualitity = ConversionQualitity.medium)
+        public static void _resizeImage(int newWidth, int newHeight, string filePath, float resolution = 200, ConversionQualitity quality = ConversionQualitity.medium)
         {
             if (!string.IsNullOrEmpty(filePath))
             {
@@ -308,7 +308,7 @@ namespace DorsaVio.Functions
                 Graphics graph = Graphics.FromImage(destin);
                 graph.Clear(System.Drawing.Color.Black);
                 EncoderParameters encoderParameters = new EncoderParameters();
-                switch (qualitity)
+                switch (quality)
                 {
                     case ConversionQualitity.low:
                         graph.InterpolationMode = InterpolationMode.Low;
@@ -347,7 +347,7 @@ namespace DorsaVio.Functions
             }
         }
 
-        public static void _resizeImage(string filePath, float resolution = 200, ConversionQualitity qualitity = ConversionQualitity.medium)
+        public static void _resizeImage(string filePath, float resolution = 200, ConversionQualitity quality = ConversionQualitity.medium)
         {
             if (!string.IsNullOrEmpty(filePath))
             {
@@ -360,7 +360,7 @@ namespace DorsaVio.Functions
                 Graphics graph = Graphics.FromImage(destin);
                 graph.Clear(System.Drawing.Color.Black);
                 EncoderParameters encoderParameters = new EncoderParameters();
-                switch (qualitity)
+                switch (quality)
                 {
                     case ConversionQualitity.low:
                         graph.InterpolationMode = InterpolationMode.Low;
